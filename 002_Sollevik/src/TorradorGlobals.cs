@@ -1,0 +1,4 @@
+public class TorradorGlobals {
+
+	public const string version1PathSuffix = ".v1Sessions";
+}

@@ -1,0 +1,10 @@
+namespace TorradorSessionMaker {
+    /// <summary>
+    /// Holds no state, and its constructor does nothing.
+    /// </summary>
+    public class BaseViewModel {
+        public BaseViewModel() {
+
+        }
+    }
+}

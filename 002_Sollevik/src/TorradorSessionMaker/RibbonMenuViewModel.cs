@@ -1,0 +1,129 @@
+using UnityEngine;
+
+namespace TorradorSessionMaker
+{
+    public class RibbonMenuViewModel
+    {
+        private IRibbonMenuView ribbonMenuView;
+
+        private bool _newSessionEnabled,
+            _loadSessionEnabled,
+            _saveSessionEnabled,
+            _saveAsEnabled,
+            _transferWirelessEnabled,
+        _finalizrSessionEnabled    ;
+
+        private bool NewSessionEnabled
+        {
+            get => _newSessionEnabled;
+            set
+            {
+                _newSessionEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetNewSessionEnabled(value);
+                }
+            }
+        }
+
+        public bool LoadSessionEnabled
+        {
+            get => _loadSessionEnabled;
+            set
+            {
+                _loadSessionEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetLoadSessionEnabled(value);
+                }
+            }
+        }
+
+        private bool SaveSessionEnabled
+        {
+            get => _saveSessionEnabled;
+            set
+            {
+                _saveSessionEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetSaveSessionEnabled(value);
+                }
+            }
+        }
+
+        private bool SaveAsEnabled
+        {
+            get => _saveAsEnabled;
+            set
+            {
+                _saveAsEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetSaveAsEnabled(value);
+                }
+            }
+        }
+
+        private bool TransferWirelessEnabled
+        {
+            get => _transferWirelessEnabled;
+            set
+            {
+                _transferWirelessEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetTransferWirelessEnabled(value);
+                }
+            }
+        }
+
+        private bool FinalizrSessionEnabled
+        {
+            get => _finalizrSessionEnabled;
+            set
+            {
+                _finalizrSessionEnabled = value;
+                if (ribbonMenuView != null)
+                {
+                    ribbonMenuView.SetFinalizeSessionEnabled(value);
+                }
+            }
+        }
+
+        public void Init(IRibbonMenuView ribbonMenuView)
+        {
+            this.ribbonMenuView = ribbonMenuView;
+
+            NewSessionEnabled = true;
+            LoadSessionEnabled = true;
+
+            SaveSessionEnabled = false;
+            SaveAsEnabled = false;
+
+            TransferWirelessEnabled = true;
+            FinalizrSessionEnabled = false;
+
+            EventBus.Instance.Register(this);
+        }
+
+        public void OnEvent(CurrentSessionModel.SessionLoadedEvent e)
+        {
+            NewSessionEnabled = true;
+            LoadSessionEnabled = true;
+
+            SaveSessionEnabled = false;
+            SaveAsEnabled = true;
+
+            TransferWirelessEnabled = true;
+
+            FinalizrSessionEnabled = true;
+        }
+
+
+        public void OnEvent(CurrentSessionModel.SessionUpdatedSaveStatusEvent e)
+        {
+            SaveSessionEnabled = CurrentSessionModel.HasUnsavedChanges;
+        }
+    }
+}
