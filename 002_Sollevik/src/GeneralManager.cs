@@ -40,7 +40,8 @@ public class GeneralManager : MonoBehaviour
         {
             yield return www;
             while (!www.isDone) yield return null;
-            File.WriteAllBytes(Application.persistentDataPath + "/legal.txt", www.bytes);
+            if (string.IsNullOrEmpty(www.error))
+                File.WriteAllBytes(Application.persistentDataPath + "/legal.txt", www.bytes);
 			ImpressManager im = FindObjectOfType<ImpressManager>();
 			if (im != null && im.gameObject.activeInHierarchy)
 			{

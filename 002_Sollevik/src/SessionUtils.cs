@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using static OldSessionmaker.TextScriptHandler;
 
 public class SessionUtils
 {

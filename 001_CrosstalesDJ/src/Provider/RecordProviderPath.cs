@@ -10,6 +10,7 @@ using Crosstales.DJ.Util;
 using Crosstales.DJ.Model.Enum;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Debug = UnityEngine.Debug;
 
 namespace Crosstales.DJ.Provider
 {

@@ -223,7 +223,7 @@ namespace OldSessionmaker
 		/// <summary>
 		/// Times are narrowed from double to float.
 		/// </summary>
-		private class ScriptLineAlt
+		public class ScriptLineAlt
 		{
 			public float StartTime = 1;
 			public float StayTime = 1;

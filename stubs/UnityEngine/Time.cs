@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; internal set; }
+
+        public static float deltaTime { get; internal set; } = EngineLoop.FrameTime;
+
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+
+        public static int frameCount { get; internal set; }
+
+        public static float realtimeSinceStartup => EngineLoop.RealtimeSinceStartup;
+    }
+}
