@@ -44,18 +44,31 @@ public static class Commands
         }
     }
 
-    // the active object at a path of names from a root object, e.g. Canvas/MainMenuRoot/LibraryButton
+    // the active object at a path of names from a root object, e.g. Canvas/MainMenuRoot/LibraryButton;
+    // a name ending in #N is the Nth child of that name (e.g. Content/SessionItem(Clone)#2)
     public static GameObject Find(string path)
     {
         string[] names = path.Split(new[] { '/' }, 2);
         foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
         {
             if (root.name != names[0]) continue;
-            Transform found = names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+            Transform found = names.Length == 1 ? root.transform : Child(root.transform, names[1]);
             if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
         }
         Console.WriteLine("no active object at " + path);
         return null;
+    }
+
+    static Transform Child(Transform t, string path)
+    {
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#'), n = 1;
+            string name = hash > 0 && int.TryParse(part.Substring(hash + 1), out n) ? part.Substring(0, hash) : part;
+            t = t.Cast<Transform>().Where(c => c.name == name).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
+            if (t == null) return null;
+        }
+        return t;
     }
 
     static void Click(string path)

@@ -36,9 +36,9 @@ public class SessionInfoPresenter : MonoBehaviour
         toggleLoopGameObject = customSettings.transform.Find("Toggle_Loop").gameObject;
         toggleNoMenuGameObject = customSettings.transform.Find("Toggle_NoMenu").gameObject;
 
-        toggleOverride = toggleOverrideGameObject.GetComponentInChildren<VrUGuiToggle>();
-        toggleLoop = toggleLoopGameObject.GetComponentInChildren<VrUGuiToggle>();
-        toggleNoMenu = toggleNoMenuGameObject.GetComponentInChildren<VrUGuiToggle>();
+        toggleOverride = toggleOverrideGameObject.GetComponentInChildren<VrUGuiToggle>(true);
+        toggleLoop = toggleLoopGameObject.GetComponentInChildren<VrUGuiToggle>(true);
+        toggleNoMenu = toggleNoMenuGameObject.GetComponentInChildren<VrUGuiToggle>(true);
     }
 
     public void SetInfo(SessionContainer.SessionDescriptor info)

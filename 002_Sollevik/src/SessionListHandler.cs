@@ -131,6 +131,7 @@ public class SessionListHandler : MonoBehaviour
                             Session_1_1 updatedSession = deserializedOldSession.getFixedSession();
 
                             //now in the .core format - so write to the core-style .session instead of the json-style .json
+                            filestream.SetLength(0); //over the old object, from the file's start
                             bf.Serialize(filestream, updatedSession.getSessionCore());
                             bf.Serialize(filestream, updatedSession.getAddedndumV1());
 

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, KeypadEnter = 271
+        None = 0, Return = 13, Escape = 27, Space = 32, KeypadEnter = 271
     }
 
     public static class Input

@@ -1,0 +1,7 @@
+/// <summary>
+/// A component that reads player settings from PlayerPrefs and is told when they change.
+/// </summary>
+public interface iSettingsDependency
+{
+    void ReloadPlayerSettings();
+}
