@@ -75,7 +75,12 @@ public static class Commands
     {
         GameObject go = Find(path);
         if (go == null) return;
-        foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(new PointerEventData());
+        foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
+        {
+            // as the engine's event system does, an exception in a handler is logged and the player goes on
+            try { handler.OnPointerClick(new PointerEventData()); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
     }
 
     static void Type(string path, string text)
