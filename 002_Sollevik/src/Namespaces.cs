@@ -1,2 +1,8 @@
 // Namespaces that files import but whose types no file uses; they only have to exist.
 namespace Shared { }
+
+namespace Sollevik.Core.MeshAndMaterial { }
+
+namespace Sollevik.Core.DebugSystem { }
+
+namespace Sollevik.Core.FraktalGenerator { }

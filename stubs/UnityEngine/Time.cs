@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop).
 namespace UnityEngine
 {
-    public static class Time
+    public class Time
     {
         public static float time { get; internal set; }
 

@@ -7,8 +7,22 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
+        [SerializeField] Material m_Material;
+        static Material defaultMaterial;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+
+        // without its own material a graphic uses the UI's default one, which all such graphics share
+        public virtual Material material
+        {
+            get
+            {
+                if (m_Material != null) return m_Material;
+                if (defaultMaterial == null) defaultMaterial = new Material();
+                return defaultMaterial;
+            }
+            set { m_Material = value; }
+        }
     }
 
     public abstract class MaskableGraphic : Graphic { }

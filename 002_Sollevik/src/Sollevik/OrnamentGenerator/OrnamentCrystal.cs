@@ -1,6 +1,7 @@
 using Sollevik.Core.LMS;
 using Sollevik.OrnamentGenerator.Algorithm;
 using System.Collections.Generic;
+using Sollevik.FraktalGen;
 using UnityEngine;
 
 namespace Sollevik.OrnamentGenerator

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Sollevik.OrnamentGenerator;
+using Sollevik.FraktalGen;
 using UnityEngine;
 using UnityEngine.Events;
 

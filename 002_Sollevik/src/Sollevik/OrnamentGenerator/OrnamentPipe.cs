@@ -2,6 +2,7 @@ using Sollevik.Core.Pipe;
 using Sollevik.Core.LMS;
 using Sollevik.OrnamentGenerator.Algorithm;
 using System.Collections.Generic;
+using Sollevik.FraktalGen;
 using UnityEngine;
 
 //For Pipes

@@ -153,6 +153,8 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
             use.currentPosition.x = distance * Mathf.Cos(iter);
             use.currentPosition.z = distance * Mathf.Sin(iter);
             use.currentPosition.y = use.Ascension * result;
+            use.oldPosition = use.currentPosition;
+            use.count = use.MeshLineDensity;
 
             data[0] = use;
 
