@@ -114,7 +114,7 @@ public class OrnamentTests
         {
             foreach (bool useCache in new[] { true, false })
             {
-                OrnamentCrystal crystal = Crystal<OrnamentCrystal>(useCache ? "Cached" : "Live", 10, typeof(Circle));
+                OrnamentCrystal crystal = Crystal<OrnamentCrystal>(useCache ? "Cached" : "Live", 10, useCache ? typeof(Circle) : typeof(Star));
                 OrnamentGrowing growing = crystal.gameObject.AddComponent<OrnamentGrowing>();
                 growing.ornament = crystal;
                 growing.combiner = crystal.gameObject.AddComponent<LargeMeshCombiner>();
@@ -136,6 +136,7 @@ public class OrnamentTests
         Play.Wait(0.2f);
         Assert.Equal(10 * 4, Effects.Vertices(cached.combiner).Length);
         Assert.Equal(8 * 4, Effects.Vertices(live.combiner).Length);
+        Effects.Near(new Vector3(0, 1, 5), Effects.Centres(Effects.Vertices(live.combiner))[0]);
         Assert.Equal(1, caps);
         Assert.Equal(1, maximums);
     }

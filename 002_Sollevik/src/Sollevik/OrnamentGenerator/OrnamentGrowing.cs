@@ -324,7 +324,7 @@ namespace Sollevik.OrnamentGenerator
                 for (int i = 0; i < PiecesEachUpdate; i++)
                 {
                     MeshInstance MInst;
-                    MInst = ornament._GetSingleMeshInstance(StartIndex);
+                    MInst = ornament._GetSingleMeshInstance(StartIndex, StartIndex == 0);
 
                     instList[i] = MInst.GetCombineInstance();
                     StartIndex++;
