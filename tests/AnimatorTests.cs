@@ -49,12 +49,13 @@ public class AnimatorTests
             Set(water, "HeightVariance", 2f);
         });
 
-        // down to -1 in half a wave, then up to +1 in a whole one, crossing the middle halfway
+        // down to -1 in half a wave, then up to +1 in a whole one, slow at the turns (a quarter of the
+        // way up in time is about an eighth of it in height)
         Play.Wait(.5f);
         Assert.Equal(-1, water.transform.localPosition.y, .01);
-        Play.Wait(.5f);
-        Assert.Equal(0, water.transform.localPosition.y, .1);
-        Play.Wait(.5f);
+        Play.Wait(.25f);
+        Assert.InRange(water.transform.localPosition.y, -.8f, -.65f);
+        Play.Wait(.75f);
         Assert.Equal(1, water.transform.localPosition.y, .01);
         Assert.Equal(3f, water.transform.localPosition.x);
     }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop).
+// Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop). A class, not a
+// static one, as in the engine: the code declares a field of this type.
 namespace UnityEngine
 {
     public class Time
