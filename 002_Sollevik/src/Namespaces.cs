@@ -1,5 +1,7 @@
 // Namespaces that files import but whose types no file uses; they only have to exist.
 namespace Shared { }
-// Add-ons that hub files import without using anything from them.
 namespace Mirror { }
 namespace UIWidgets { }
+namespace Sollevik.Core.MeshAndMaterial { }
+namespace Sollevik.Core.DebugSystem { }
+namespace Sollevik.Core.FraktalGenerator { }

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop).
+// Stand-in for UnityEngine.Time: the simulated clock of the player loop (EngineLoop). A class, not a
+// static one, as in the engine: the code declares a field of this type.
 namespace UnityEngine
 {
-    public static class Time
+    public class Time
     {
         public static float time { get; internal set; }
 
