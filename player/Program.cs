@@ -28,6 +28,8 @@ public static class Program
         {
             if (line.Trim().Length > 0 && !line.TrimStart().StartsWith("#")) Commands.Run(line.Trim());
         }
+        // the player's end destroys every object, as the engine's does when it quits
+        EngineLoop.Reset();
         return 0;
     }
 }

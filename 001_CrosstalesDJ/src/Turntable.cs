@@ -13,8 +13,8 @@ using Crosstales.Common.Util;
 using Crosstales.DJ.Util;
 using Crosstales.DJ.Model;
 using Crosstales.DJ.Model.Enum;
-using Crosstales.NVorbis;
-using Crosstales.NLayer;
+using NVorbis;
+using NLayer;
 
 namespace Crosstales.DJ
 {
@@ -95,7 +95,6 @@ namespace Crosstales.DJ
 
       private VorbisReader nVorbisReader;
       private MpegFile nLayerReader;
-      private int oggCacheCleanFrameCount;
 
       private Thread worker;
       private Thread timer;
@@ -1353,10 +1352,6 @@ namespace Crosstales.DJ
 
          AudioClip ac = null;
 
-         // The OGG setup-cache flush in waitController runs every N frames; the random N between
-         // 1000 and 2999 keeps several turntables from flushing on the same frame.
-         oggCacheCleanFrameCount = UnityEngine.Random.Range(1000, 3000);
-
          playback = false;
          error = false;
          errorMessage = string.Empty;
@@ -1998,9 +1993,6 @@ namespace Crosstales.DJ
                {
                   nVorbisReader.Dispose();
                   nVorbisReader = null;
-                  // Clears NVorbis's shared MDCT setup cache after each OGG track to release its
-                  // tables.
-                  Mdct.ClearSetupCache();
                }
             }
 
@@ -2028,18 +2020,6 @@ namespace Crosstales.DJ
 
       private void waitController(Model.Record _record)
       {
-         // Every oggCacheCleanFrameCount frames the MDCT setup cache is flushed while OGG plays,
-         // which limits its growth during long tracks.
-         if (Codec == AudioCodec.OGG_NVorbis && Time.frameCount % oggCacheCleanFrameCount == 0)
-         {
-            if (Util.Config.DEBUG)
-            {
-               Debug.Log("Clean cache: " + oggCacheCleanFrameCount + " - " + Elapsed, this);
-            }
-
-            Mdct.ClearSetupCache();
-         }
-
          // The end is detected 128 samples early, because a streamed clip may never report the
          // exact last sample.
          if (isPlayback && SamplePosition >= Samples - 128)

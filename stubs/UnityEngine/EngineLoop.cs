@@ -243,6 +243,7 @@ namespace UnityEngine
             mainThread = Thread.CurrentThread;
             Application.ResetPaths();
             PlayerPrefs.Reload();
+            AudioDevice.Reset();
         }
     }
 }

@@ -1,0 +1,10 @@
+namespace Crosstales.DJ.Model.Enum
+{
+   /// <summary>Formats of the playlists.</summary>
+   public enum PlayListFormat
+   {
+      M3U,
+      PLS,
+      UNKNOWN
+   }
+}
