@@ -7,6 +7,7 @@ using Crosstales.DJ.Model;
 using Crosstales.DJ.Util;
 using UnityEngine;
 using Xunit;
+using Record = Crosstales.DJ.Model.Record;
 
 public class TurntableTests
 {
@@ -128,5 +129,43 @@ public class TurntableTests
         Assert.Equal(0f, Dj.Rms(heard(() => { tt.StereoPan = 0f; tt.Mute(); }, 0)));
         Assert.InRange(Dj.Frequency(heard(() => { tt.UnMute(); tt.Pitch = 2f; }, 1)), 860f, 900f);
         Assert.True(tt.isAudioPlaying);
+    }
+
+    [Fact]
+    public void CachesARecordAndPlaysItFromTheCache()
+    {
+        string file = Path.Combine(Dj.Music("tone.ogg"), "tone.ogg");
+        Turntable tt = Dj.Start(file);
+        Dj.Hold();
+        List<string> events = Events(tt);
+        int cached = 0;
+        tt.OnCached += r => cached++;
+        tt.Cache(new Record(file));
+        Dj.Until(() => cached == 1);
+        Assert.Equal(File.ReadAllBytes(file), GlobalCache.Instance.GetData(file));
+        Assert.DoesNotContain("audio start", events);
+        events.Clear();
+        tt.Play();
+        Play.Wait(1.2f);
+        Assert.Equal(new[] { "playback start", "audio start", "play time", "audio end", "playback end" }, events);
+    }
+
+    [Fact]
+    public void CapturesTheDecodedStream()
+    {
+        string file = Path.Combine(Dj.Music("tone.ogg"), "tone.ogg");
+        Turntable tt = Dj.Start(file);
+        Dj.Hold();
+        tt.CaptureDataStream = true;
+        var captured = new MemoryStream();
+        tt.OnAudioPlayTimeUpdated += (r, t) => tt.DataStream.CopyTo(captured);
+        tt.Play(new Record(file));
+        Dj.Until(() => tt.isAudioPlaying);
+        Play.Wait(1.2f);
+        var decoded = new float[40000];
+        using (var ogg = new NVorbis.VorbisReader(file)) ogg.ReadSamples(decoded, 0, decoded.Length);
+        var floats = new float[decoded.Length];
+        Buffer.BlockCopy(captured.ToArray(), 0, floats, 0, floats.Length * 4);
+        Assert.Equal(decoded, floats);
     }
 }

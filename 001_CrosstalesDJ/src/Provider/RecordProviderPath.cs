@@ -464,6 +464,9 @@ namespace Crosstales.DJ.Provider
                         yield return null;
                     } while (!scanProcess.HasExited);
 
+                    // The output lines still on their way are taken in before the process is done with.
+                    scanProcess.WaitForExit();
+
                     if (scanProcess.ExitCode == 0)
                     {
                         if (Config.DEBUG)
