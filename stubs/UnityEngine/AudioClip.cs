@@ -4,14 +4,14 @@ using System;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+    public enum AudioDataLoadState { Loading = 1, Loaded = 2 }
 
     public sealed class AudioClip : Object
     {
         public delegate void PCMReaderCallback(float[] data);
 
         float[] data;
-        internal PCMReaderCallback reader;
+        PCMReaderCallback reader;
 
         AudioClip(string name, int lengthSamples, int channels, int frequency)
         {

@@ -26,7 +26,7 @@ namespace Crosstales.Common.Util
       /// <summary>Constructor.</summary>
       /// <param name="size">Initial size of the cache in bytes</param>
       /// <param name="maxSize">Maximal size of the cache in bytes</param>
-      public MemoryCacheStream(int size = 65536, int maxSize = 67108864)
+      public MemoryCacheStream(int size, int maxSize)
       {
          this.maxSize = maxSize;
          buffer = new byte[Math.Min(Math.Max(size, 0), maxSize)];
