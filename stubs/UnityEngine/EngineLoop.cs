@@ -244,6 +244,7 @@ namespace UnityEngine
             Application.ResetPaths();
             PlayerPrefs.Reload();
             DG.Tweening.DOTween.Reset();
+            AudioDevice.Reset();
         }
     }
 }
