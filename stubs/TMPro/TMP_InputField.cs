@@ -33,6 +33,8 @@ namespace TMPro
             }
         }
 
+        public void SetTextWithoutNotify(string value) { m_Text = value ?? ""; }
+
         // the end of an edit by the user
         public void DeactivateInputField() { m_OnEndEdit.Invoke(m_Text); }
     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI's controls (Selectable, Button, Toggle, InputField): a click (the
 // player's `click`) presses a button or flips a toggle when it is active and interactable; setting a
-// toggle's isOn or an input's text from code fires onValueChanged, as in the engine.
+// toggle's isOn or an input's text from code fires onValueChanged, as in the engine (the ...WithoutNotify
+// setters do not).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -50,6 +51,8 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetIsOnWithoutNotify(bool value) { m_IsOn = value; }
+
         public void OnPointerClick(PointerEventData eventData)
         {
             if (Clickable) isOn = !isOn;
@@ -79,5 +82,7 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(value);
             }
         }
+
+        public void SetTextWithoutNotify(string value) { m_Text = value ?? ""; }
     }
 }
