@@ -44,6 +44,24 @@ public static class Commands
         }
     }
 
+    // answers the open file dialog with the next input line, which must be `pick PATH...` or `cancel`
+    public static string[] AnswerFileDialog(string dialog)
+    {
+        Console.WriteLine(dialog);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts[0] == "pick") return parts.Skip(1).ToArray();
+            if (parts[0] == "cancel") return null;
+            Console.WriteLine("a file dialog is open: pick PATH... or cancel");
+        }
+        return null;
+    }
+
     // the active object at a path of names from a root object, e.g. Canvas/MainMenuRoot/LibraryButton;
     // a name ending in #N is the Nth child of that name (e.g. Content/SessionItem(Clone)#2)
     public static GameObject Find(string path)
@@ -83,14 +101,17 @@ public static class Commands
         }
     }
 
+    // `\n` in the text is a line break
     static void Type(string path, string text)
     {
+        text = text.Replace("\\n", "\n");
         GameObject go = Find(path);
         if (go == null) return;
         TMP_InputField tmp = go.GetComponent<TMP_InputField>();
         if (tmp != null) tmp.text = text;
         InputField input = go.GetComponent<InputField>();
-        if (input != null) input.text = text;
+        if (input != null && input.readOnly) Console.WriteLine("the input at " + path + " is read-only");
+        else if (input != null) input.text = text;
     }
 
     static void Submit(string path)
@@ -112,7 +133,7 @@ public static class Commands
 
     static void Show(Transform t, int depth)
     {
-        if (!t.gameObject.activeInHierarchy) return;
+        if (!t.gameObject.activeInHierarchy || t.localScale == Vector3.zero) return;
         string indent = new string(' ', depth * 2);
         Console.WriteLine(indent + t.name + Describe(t.gameObject));
         foreach (Component c in t.GetComponents<Component>())
@@ -133,9 +154,9 @@ public static class Commands
             {
                 case Button b: s += b.interactable ? " [button]" : " [button, disabled]"; break;
                 case Toggle tg: s += tg.isOn ? " [x]" : " [ ]"; break;
-                case TMP_InputField f: s += " [input: " + f.text + "]"; break;
-                case InputField f: s += " [input: " + f.text + "]"; break;
-                case Image img: s += " [image " + (img.sprite != null ? img.sprite.name : "none") + ", alpha " + img.color.a.ToString("0.##", CultureInfo.InvariantCulture) + "]"; break;
+                case TMP_InputField f: s += " [input: " + f.text.Replace("\n", "\\n") + "]"; break;
+                case InputField f: s += (f.readOnly ? " [read-only input: " : " [input: ") + f.text.Replace("\n", "\\n") + "]"; break;
+                case Image img: s += " [image " + (img.sprite != null ? img.sprite.name : "none") + ", alpha " + img.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (img.color.r + img.color.g + img.color.b < 3 ? ", rgb " + string.Join(" ", new[] { img.color.r, img.color.g, img.color.b }.Select(c => c.ToString("0.##", CultureInfo.InvariantCulture))) : "") + "]"; break;
                 case CanvasGroup g: s += " [alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + "]"; break;
                 case IPointerClickHandler _: s += " [clickable]"; break;
             }

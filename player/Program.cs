@@ -20,6 +20,7 @@ public static class Program
             return 2;
         }
         Scenes.Register();
+        TorradorSessionmaker.NativeFileDialog.Answer = Commands.AnswerFileDialog;
         SceneArgs = args.Skip(1).ToArray();
         EngineLoop.RealTime = true;
         SceneManager.LoadScene(args[0]);

@@ -36,17 +36,17 @@ public class CommonInfoViewFlat : MonoBehaviour, ICommonInfoView
     }
     public void SetDescription(string value)
     {
-        InputDescription.text = value;
+        InputDescription.SetTextWithoutNotify(value);
     }
 
     public void SetName(string value)
     {
-        InputName.text = value;
+        InputName.SetTextWithoutNotify(value);
     }
 
     public void SetIsLooping(bool value)
     {
-        ToggleLooping.isOn = value;
+        ToggleLooping.SetIsOnWithoutNotify(value);
     }
 
     public void SetIsFinalized(bool value)

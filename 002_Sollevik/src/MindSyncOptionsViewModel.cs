@@ -53,7 +53,7 @@ public class MindSyncOptionsViewModel : MonoBehaviour
     }
     private void UpdateFromCurrentSessionModel()
     {
-        mindSyncSettings = TorradorSessionMaker.CurrentSessionModel.MindSyncSettings;
+        _mindSyncSettings = TorradorSessionMaker.CurrentSessionModel.MindSyncSettings;
         // Unity object truthiness: a handler that was destroyed counts as absent.
         if (_mindSyncOptionsHandler)
         {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UIWidgets;
-using _Project;
+using SessionMaker = _Project.SessionMaker;
 using TorradorSessionmaker;
 using UnityEngine.UI;
 using System.IO;

@@ -50,7 +50,7 @@ public class PictureSubliminalsViewModel : DatabindingViewModelBehavior
     {
         var sprites = CurrentSessionModel.GetSublimPictures();
         spriteList.Clear();
-        spriteList.AddRange(sprites);
+        sprites?.ForEach(spriteList.Add);
 
         UpdateAllValues();
     }

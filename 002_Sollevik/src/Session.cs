@@ -48,19 +48,20 @@ public class Session
     }
 
     /// <summary>
-    /// Times in seconds, scales as factors, opacity from 0 to 1.
+    /// Times in seconds, scales as factors, opacity from 0 to 1. New settings (the session maker makes
+    /// them with the first subliminals) start valid: 0 < min <= max.
     /// </summary>
     [Serializable]
     public class SubliminalSettings
     {
-        public float StayMin;
-        public float StayMax;
-        public float ScaleMin;
-        public float ScaleMax;
-        public float FadeInTime;
-        public float FadeOutTime;
-        public float MaxOpacity;
-        public float Interval;
+        public float StayMin = 0.1f;
+        public float StayMax = 0.3f;
+        public float ScaleMin = 0.8f;
+        public float ScaleMax = 1.2f;
+        public float FadeInTime = 0.05f;
+        public float FadeOutTime = 0.05f;
+        public float MaxOpacity = 0.3f;
+        public float Interval = 5f;
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class SubliminalSettingsViewModel : DatabindingViewModelBehavior {
 
 
 	/// <summary>
-	/// Null until a session event arrives; the panel is then collapsed to zero scale rather than
+	/// Null until the panel is enabled or a session event arrives; the panel is then collapsed to zero scale rather than
 	/// deactivated.
 	/// </summary>
 	private Session.SubliminalSettings currentSubliminalSettings;
@@ -128,6 +128,10 @@ public class SubliminalSettingsViewModel : DatabindingViewModelBehavior {
 
 	private void Start() {
 		EventBus.Instance.Register(this);
+	}
+
+	private void OnEnable() {
+		OnEvent(new CurrentSessionModel.SessionLoadedEvent());
 	}
 
 	private void OnDestroy() {

@@ -204,7 +204,8 @@ public class TextScriptViewModel : MonoBehaviour {
 
 		// Reached only when all lines parse, so the session never receives a script that fails
 		// these checks.
-		CurrentSessionModel.TextScript = ScriptingInput;
+		if (CurrentSessionModel.TextScript != ScriptingInput)
+			CurrentSessionModel.TextScript = ScriptingInput;
 	}
 
 	private void SetError(string message) {

@@ -66,6 +66,7 @@ public class TextSubliminalsViewModel : DatabindingViewModelBehavior {
 
 		// Writes on every end edit, including an empty string, without any validation.
 		CurrentSessionModel.TextSubliminals.Subliminals = TextSubliminals;
+		CurrentSessionModel.TextSubliminals = CurrentSessionModel.TextSubliminals;
 	}
 
 	public override void UpdateAllValues() {

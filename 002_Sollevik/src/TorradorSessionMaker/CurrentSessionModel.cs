@@ -165,6 +165,8 @@ namespace TorradorSessionMaker {
 
             _currentSession = new Session_1_1();
             _currentSession.Name = "NewSession1";
+            _sessionIcon = null;
+            ReloadAllPicturesForSession();
             //invoke Event "session loaded"
             HasUnsavedChanges = false;
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
@@ -233,6 +235,7 @@ namespace TorradorSessionMaker {
             _currentSession = SessionFileHandler.LoadSessionFile(filePath);
             // The path is kept even when a finalized session is loaded.
             _currentSessionPath = filePath;
+            HasUnsavedChanges = false;
 
             //_currentFinalizedSession aim is to collect data from finalized sessions.
             if (_currentSession == null) {
@@ -294,6 +297,7 @@ namespace TorradorSessionMaker {
             SessionFileHandler.SaveSessionFile(_currentSession, filePath);
             // Later Save calls write to this path without asking.
             _currentSessionPath = filePath;
+            HasUnsavedChanges = false;
         }
 
         private static void WriteIconDataToSession() {
@@ -313,6 +317,7 @@ namespace TorradorSessionMaker {
             }
             // Path stays unset until SetAudioFileLoaded runs from the queued copy.
             _currentSession.audiofile = new Session.AudioFile();
+            _currentSession.Audiolength = 0;
             //copy the audio file first so we can create with real file paths
             Dispatcher.InvokeAsync(() => {
                 SessionFileHandler.CopyAudioFileAndUpdateSessionModel(filePath);
@@ -405,11 +410,13 @@ namespace TorradorSessionMaker {
         public static void AddSublimPictures(string[] filePaths) {
             SessionFileHandler.AddSublimPictures(filePaths);
             ReloadAllPicturesForSession();
+            OnSessionUpdated();
         }
 
         public static void RemoveSubliminalPicture(string selectedItemName) {
             SessionFileHandler.RemoveSubliminalPicture(selectedItemName);
             ReloadAllPicturesForSession();
+            OnSessionUpdated();
         }
 
         public static string GetFinalizedTitle() {

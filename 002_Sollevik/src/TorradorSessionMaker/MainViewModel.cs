@@ -152,7 +152,8 @@ namespace TorradorSessionMaker {
         }
 
         public void OnEvent(CurrentSessionModel.FinalizedSessionLoadedEvent e) {
-            // ShowSummaryAndFeatures is not changed here, so its previous state remains.
+            // The summary of an earlier session goes; only the general tab shows.
+            ShowSummaryAndFeatures = false;
             ShowFinalizedInfos = true;
             ShowWifiTransfer = false;
         }

@@ -120,6 +120,12 @@ namespace TorradorSessionMaker
             FinalizrSessionEnabled = true;
         }
 
+        // A finalized session is only shown.
+        public void OnEvent(CurrentSessionModel.FinalizedSessionLoadedEvent e)
+        {
+            SaveAsEnabled = false;
+            FinalizrSessionEnabled = false;
+        }
 
         public void OnEvent(CurrentSessionModel.SessionUpdatedSaveStatusEvent e)
         {

@@ -35,6 +35,8 @@ namespace TorradorSessionMaker
 
 
 
+            // The addendum follows the core, which version 1 tells the readers.
+            sessionData.formatVersion = 1;
             BinaryFormatter binarySerializer = new BinaryFormatter();
             FileStream sessionStream = File.Create(Application.persistentDataPath + "/saving/" + sessionFileName);
             binarySerializer.Serialize(sessionStream, sessionData.getSessionCore()); //adding this to fix missing core to allow loaded sessions to play without resaving

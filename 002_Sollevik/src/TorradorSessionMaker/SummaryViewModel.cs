@@ -64,6 +64,7 @@ namespace TorradorSessionMaker
         {
             EventBus.Instance.Register(this);
             this.summaryView = summaryView;
+            UpdateSummary();
         }
 
         public void Shutdown()
