@@ -156,7 +156,7 @@ public static class Commands
                 case Toggle tg: s += tg.isOn ? " [x]" : " [ ]"; break;
                 case TMP_InputField f: s += " [input: " + f.text.Replace("\n", "\\n") + "]"; break;
                 case InputField f: s += (f.readOnly ? " [read-only input: " : " [input: ") + f.text.Replace("\n", "\\n") + "]"; break;
-                case Image img: s += " [image " + (img.sprite != null ? img.sprite.name : "none") + ", alpha " + img.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (img.color.r + img.color.g + img.color.b < 3 ? ", rgb " + string.Join(" ", new[] { img.color.r, img.color.g, img.color.b }.Select(c => c.ToString("0.##", CultureInfo.InvariantCulture))) : "") + "]"; break;
+                case Image img: s += " [image " + (img.sprite != null ? img.sprite.name : "none") + ", alpha " + img.color.a.ToString("0.##", CultureInfo.InvariantCulture) + (img.color.a > 0 && img.color.r + img.color.g + img.color.b < 3 ? ", rgb " + string.Join(" ", new[] { img.color.r, img.color.g, img.color.b }.Select(c => c.ToString("0.##", CultureInfo.InvariantCulture))) : "") + "]"; break;
                 case CanvasGroup g: s += " [alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + "]"; break;
                 case IPointerClickHandler _: s += " [clickable]"; break;
             }
