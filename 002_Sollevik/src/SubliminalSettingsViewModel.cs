@@ -32,8 +32,8 @@ public class SubliminalSettingsViewModel : DatabindingViewModelBehavior {
 
 
 	/// <summary>
-	/// Null until the panel is enabled or a session event arrives; the panel is then collapsed to zero scale rather than
-	/// deactivated.
+	/// Null until the panel is enabled or a session event arrives; then, without settings, the panel
+	/// is collapsed to zero scale rather than deactivated.
 	/// </summary>
 	private Session.SubliminalSettings currentSubliminalSettings;
 

@@ -66,6 +66,7 @@ public class TextSubliminalsViewModel : DatabindingViewModelBehavior {
 
 		// Writes on every end edit, including an empty string, without any validation.
 		CurrentSessionModel.TextSubliminals.Subliminals = TextSubliminals;
+		// Assigned back so the session model sees the change.
 		CurrentSessionModel.TextSubliminals = CurrentSessionModel.TextSubliminals;
 	}
 
