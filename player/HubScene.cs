@@ -14,7 +14,7 @@ public static partial class Scenes
     static void Hub()
     {
         GameObject general = Node("GeneralManager");
-        Add<GeneralManager>(general);
+        Add<GeneralManager>(general).currentScenePrefKey = SpiralPrefKey;
         GeneralTracker tracker = Add<GeneralTracker>(general);
         Add<CustomSession>(Node("CustomSession"));
         HubSceneManager sceneManager = Add<HubSceneManager>(Node("HubSceneManager"));
@@ -72,6 +72,16 @@ public static partial class Scenes
                 mindMassagePrefab = MindMassagePrefab(),
                 customSessionFeatures = "binaural beats, isochronic tones, strobe effect",
                 Length = 600,
+            },
+            new SessionContainer.SessionDescriptor
+            {
+                Title = "Spiral Journey",
+                Description = "A short trip through the spirals, with words, tones and light.",
+                Icon = Icon("SpiralJourney"),
+                isStandAloneScene = true,
+                filename = "journey",
+                customSessionFeatures = "text script, binaural beats, strobe effect",
+                Length = 11,
             },
         };
         list.purchasedSessions = new List<SessionContainer.SessionDescriptor>();
@@ -206,6 +216,14 @@ public static partial class Scenes
         {
             mindMassagePrefab = Node("MindMassage", null, false);
             Object.DontDestroyOnLoad(mindMassagePrefab);
+            // ten minutes: awake, down to alpha, down to theta with a slow swing, back up
+            Set(Add<MindMassage>(mindMassagePrefab), "BrainSyncSequence", new List<BrainSyncSequenceStage>
+            {
+                new BrainSyncSequenceStage { Intensity = 1, TargetFrequency = 14, LengthInSeconds = 60, TimeToReachTarget = 10, oscillationTime = -1, BaseFrequency = 220 },
+                new BrainSyncSequenceStage { Intensity = 1, TargetFrequency = 10, LengthInSeconds = 180, TimeToReachTarget = 120, oscillationTime = -1, BaseFrequency = 200 },
+                new BrainSyncSequenceStage { Intensity = 1, TargetFrequency = 6, LengthInSeconds = 300, TimeToReachTarget = 120, oscillationTime = 30, oscillationRange = 2, BaseFrequency = 180 },
+                new BrainSyncSequenceStage { Intensity = 0, TargetFrequency = 12, LengthInSeconds = 60, TimeToReachTarget = 60, oscillationTime = -1, BaseFrequency = 200 },
+            });
         }
         return mindMassagePrefab;
     }

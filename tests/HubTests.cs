@@ -110,9 +110,9 @@ public class HubTests
         File.WriteAllText(Library + "/broken.mmmcore", "not a session");
 
         SessionContainer[] items = OpenLibrary();
-        Assert.Equal(new[] { "Mind Massage", "Old Beach", "Calm Evening" }, items.Select(i => i.session.Title));
-        Assert.Equal(new[] { 600f, 90f, 15f }, items.Select(i => i.session.Length));
-        Assert.Equal("4x4", Play.Find<Image>(Item + "3/Image").sprite.name);
+        Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Old Beach", "Calm Evening" }, items.Select(i => i.session.Title));
+        Assert.Equal(new[] { 600f, 11f, 90f, 15f }, items.Select(i => i.session.Length));
+        Assert.Equal("4x4", Play.Find<Image>(Item + "4/Image").sprite.name);
         using (FileStream converted = File.OpenRead(Library + "/old.mmmcore"))
         {
             var bf = new BinaryFormatter();
@@ -132,7 +132,7 @@ public class HubTests
         Click("Canvas/SessionInfoMenuRoot/BackButton");
         WaitFor(LibraryLoaded);
 
-        Click(Item + "2");
+        Click(Item + "3");
         Assert.Equal("Calm Evening", Text("Canvas/SessionInfoMenuRoot/Title"));
         Assert.Equal("Slow breathing with a short script.", Text("Canvas/SessionInfoMenuRoot/Description"));
         Assert.Equal("4x4", Play.Find<Image>("Canvas/SessionInfoMenuRoot/Icon").sprite.name);
@@ -151,7 +151,7 @@ public class HubTests
         StartAtMainMenu();
         AddCalmToLibrary();
         OpenLibrary();
-        Click(Item + "2");
+        Click(Item + "3");
         Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Play.Wait(0.1f);
         Assert.Equal("player", SceneManager.GetActiveScene().name);
@@ -165,12 +165,12 @@ public class HubTests
         StartAtMainMenu();
         AddCalmToLibrary();
         OpenLibrary();
-        Click(Item + "2");
+        Click(Item + "3");
         Click("Canvas/SessionInfoMenuRoot/DeleteButton");
         Assert.Equal("Calm Evening", Text("Canvas/DeleteMenuRoot/Title"));
         Click("Canvas/DeleteMenuRoot/DeleteButton");
         WaitFor(LibraryLoaded);
-        Assert.Equal(new[] { "Mind Massage" }, Object.FindObjectsOfType<SessionContainer>().Select(i => i.session.Title));
+        Assert.Equal(new[] { "Mind Massage", "Spiral Journey" }, Object.FindObjectsOfType<SessionContainer>().Select(i => i.session.Title));
         Assert.False(File.Exists(Library + "/calm.mmmcore"));
         Assert.False(Directory.Exists(Library + "/calm"));
     }

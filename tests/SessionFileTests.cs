@@ -32,14 +32,14 @@ public class SessionFileTests
         Write("custom", new Session { Name = "Custom", formatVersion = 1, mindSyncSettings = new Session.MindSyncSettings { CustomLength = 3600 } }, new SessionAddendumV1(), 3);
 
         SessionContainer[] items = HubTests.OpenLibrary();
-        Assert.Equal(new[] { "Mind Massage", "Zero", "Tones", "Custom" }, items.Select(i => i.session.Title));
-        Assert.Equal(new[] { "10 minutes", "unknown", "2 minutes, 5 seconds", "1 hour" }, items.Select(i => i.session.getLengthFormatted()));
+        Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Zero", "Tones", "Custom" }, items.Select(i => i.session.Title));
+        Assert.Equal(new[] { "10 minutes", "11 seconds", "unknown", "2 minutes, 5 seconds", "1 hour" }, items.Select(i => i.session.getLengthFormatted()));
         TextMeshProUGUI features = Object.FindObjectOfType<SessionListHandler>().transform.parent.Find("SessionInfoMenuRoot/Features").GetComponent<TextMeshProUGUI>();
-        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#2");
+        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#3");
         Assert.Equal("None", features.text);
         HubTests.Click("Canvas/SessionInfoMenuRoot/BackButton");
         HubTests.WaitFor(HubTests.LibraryLoaded);
-        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#3");
+        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#4");
         Assert.Equal("isochronic tones, recorded audiofile", features.text);
     }
 

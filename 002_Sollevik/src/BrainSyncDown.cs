@@ -157,6 +157,8 @@ public class BrainSyncDown : MonoBehaviour
     {
         //init
         binauralEmitter.gameObject.SetActive(useBinauralBeats || useIsochronicMode);
+        binauralEmitter.useBinaureals = useBinauralBeats;
+        binauralEmitter.useIsochronics = useIsochronicMode;
         blinker.gameObject.SetActive(useSlowStrobe);
         blinker.SetTurnedOn(useSlowStrobe);
         // A sequence set beforehand (inspector or InitFromMindMassage) is kept. The legacy

@@ -133,7 +133,7 @@ public class MenuManager : MonoBehaviour
             {
                 FinishRealign();
             }
-            else if (Input.GetKeyDown(KeyCode.Escape))
+            else if (Input.GetKeyUp(KeyCode.Escape))
             {
                 CloseMenu();
             }
@@ -225,7 +225,7 @@ public class MenuManager : MonoBehaviour
     {
         if (menuFadingCanvasGroup == null)
         {
-            menuFadingCanvasGroup = MenuGameObject.GetComponentInChildren<CanvasGroup>();
+            menuFadingCanvasGroup = MenuGameObject.GetComponentInChildren<CanvasGroup>(true);
         }
 
         return menuFadingCanvasGroup;
