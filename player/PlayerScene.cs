@@ -54,7 +54,7 @@ public static partial class Scenes
         // the camera rig, placed at the start where the scene's camera configuration is
         GameObject rig = Node("PlayerRig");
         Set(Add<TorradorSceneManager>(Node("TorradorSceneManager")), "Player", rig);
-        GameObject head = Node("Main Camera", rig);
+        GameObject head = Node("MainCamera", rig);
         head.tag = "MainCamera";
         Add<Camera>(head);
         foreach (SingleEyeCamera.Eye eye in new[] { SingleEyeCamera.Eye.Left, SingleEyeCamera.Eye.Right })

@@ -209,7 +209,7 @@ public class PlayerTests
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Play.Wait(0.1f);
         Assert.Equal("journey", SceneManager.GetActiveScene().name);
-        Assert.Equal("Main Camera", Play.Find<Transform>("PlayerRig/Main Camera/Effects").parent.name);
+        Assert.Equal("MainCamera", Play.Find<Transform>("PlayerRig/MainCamera/Effects").parent.name);
         Until(() => ScriptText() == "Welcome to the spiral journey");
         int start = Time.frameCount;
         Assert.True(Object.FindObjectOfType<BlinkManager>().TurnedOn);
@@ -235,7 +235,7 @@ public class PlayerTests
         Assert.Equal(1f, panel.alpha);
 
         HubTests.Click("Menu/Panel/LockSpiralRow/Toggle_LockSpiral");
-        Assert.Equal("Main Camera", effects.parent.name);
+        Assert.Equal("MainCamera", effects.parent.name);
         Assert.Null(Commands.Find("Menu/Panel/RealignButton"));
         HubTests.Click("Menu/Panel/LockSpiralRow/Toggle_LockSpiral");
         Assert.Null(effects.parent);
@@ -244,7 +244,7 @@ public class PlayerTests
         // effects in front of the head, which has turned to the right meanwhile
         HubTests.Click("Menu/Panel/RealignButton");
         Assert.Equal(0.25f, panel.alpha);
-        Assert.True(Play.Find<ParticleSystem>("PlayerRig/Main Camera/SpiralLockHook").isPlaying);
+        Assert.True(Play.Find<ParticleSystem>("PlayerRig/MainCamera/SpiralLockHook").isPlaying);
         Play.Find<Transform>("PlayerRig").rotation = Quaternion.Euler(new Vector3(0, 90, 0));
         Play.Wait(1.1f);
         Commands.Run("key Space");
