@@ -109,6 +109,9 @@ public static partial class Scenes
         ornament.MeshCount = 24;
         ornament.Algorithms = new[] { ornament.gameObject.AddComponent<Sollevik.OrnamentGenerator.Algorithm.Circle>() };
         ornament.gameObject.AddComponent<OrnamentUpdater>().ornament = ornament;
+        GameObject clouds = Effect("Clouds", effects, false);
+        Add<MeshRenderer>(clouds);
+        Add<CloudFaker>(clouds).GetComponent<SimpleTextureRotator>().rotation = new Vector2(1, 0);
 
         // mind sync: the tone (its source starts when StartNow turns it on) and the strobe's images
         GameObject syncRoot = Node("BrainSyncDown");

@@ -257,8 +257,8 @@ public class PlayerTests
         Assert.True(Shown("DreamStar") && !Shown("Spiral"));
         HubTests.Click("Menu/Panel/PreviousSpiralButton");
         HubTests.Click("Menu/Panel/PreviousSpiralButton");
-        Assert.True(Shown("Ornament"));
-        Assert.Equal("Ornament", PlayerPrefs.GetString("SpiralStyle"));
+        Assert.True(Shown("Clouds"));
+        Assert.Equal("Clouds", PlayerPrefs.GetString("SpiralStyle"));
 
         Commands.Run("key Escape");
         Play.Wait(0.6f);
