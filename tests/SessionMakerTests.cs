@@ -152,7 +152,7 @@ public class SessionMakerTests
         string saved = SaveFullSession();
         HubTests.StartAtMainMenu();
         Assert.Equal("calm.mmmcore", TorradorFileHandler.UnzipTemporaryFile(saved, HubTests.Library));
-        Assert.Equal(new[] { "Mind Massage", "Calm" }, HubTests.OpenLibrary().Select(i => i.session.Title));
+        Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Calm" }, HubTests.OpenLibrary().Select(i => i.session.Title));
     }
 
     [Fact]
