@@ -1,6 +1,7 @@
 // The `hub` scene: the VR app's start. Each screen is a "...MenuRoot" under the canvas (the health
 // warning, the main menu, the session library, a session's details, the delete confirmation, the
-// import options, the file browser, the settings and the legal text); the buttons switch between them.
+// import options, the file browser, the Wi-Fi import, the settings and the legal text); the buttons
+// switch between them.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -32,6 +33,7 @@ public static partial class Scenes
         GameObject delete = Node("DeleteMenuRoot", canvas, false);
         GameObject import = Node("ImportOptionsMenuRoot", canvas, false);
         GameObject browser = Node("FileBrowserMenuRoot", canvas, false);
+        GameObject wifi = Node("WifiImportMenuRoot", canvas, false);
         GameObject settings = Node("SettingsMenuRoot", canvas, false);
         GameObject legal = Node("LegalMenuRoot", canvas, false);
         Set(menus, "MainMenuRoot", mainMenu);
@@ -102,8 +104,19 @@ public static partial class Scenes
         var localImport = new UnityEvent();
         localImport.AddListener(Switch(import, browser));
         Set(options, "LocalImportButtonEvent", localImport);
-        Set(options, "WirelessImportButtonEvent", new UnityEvent());
+        var wirelessImport = new UnityEvent();
+        wirelessImport.AddListener(Switch(import, wifi));
+        Set(options, "WirelessImportButtonEvent", wirelessImport);
         VrButton("BackButton", import, "Back", Switch(import, mainMenu));
+
+        SessionTransmissionController transmission = Add<SessionTransmissionController>(wifi);
+        Add<SessionTransmitter>(wifi);
+        Set(transmission, "startLookAroundButton", VrButton("StartButton", wifi, "Start", transmission.OnStartButton).GetComponent<VrUGuiButton>());
+        Set(transmission, "serverButton0", VrButton("ServerButton0", wifi, "", transmission.OnServerButton0Click).GetComponent<VrUGuiButton>());
+        Set(transmission, "serverButton1", VrButton("ServerButton1", wifi, "", transmission.OnServerButton1Click).GetComponent<VrUGuiButton>());
+        Set(transmission, "serverButton2", VrButton("ServerButton2", wifi, "", transmission.OnServerButton2Click).GetComponent<VrUGuiButton>());
+        Set(transmission, "statusText", Label("Status", wifi));
+        VrButton("BackButton", wifi, "Back", Switch(wifi, import));
 
         SessionFileBrowseManager files = Add<SessionFileBrowseManager>(browser);
         files.OpenResultStatus = Label("Status", browser);

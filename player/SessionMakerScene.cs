@@ -1,6 +1,7 @@
 // The `sessionmaker` scene: the desktop session maker, the app's second program. Its main window
 // (MainViewFlat on the canvas) holds the ribbon, the summary, the feature tabs (one content root per
-// FeaturesTabManager.FeatureTab beside the tab buttons), the Wi-Fi panel and the dialog; the views are
+// FeaturesTabManager.FeatureTab beside the tab buttons), the Wi-Fi panel (which serves the session while
+// shown) and the dialog; the views are
 // joined to their view models with the bindings named and the events wired as the view models expect.
 using System;
 using System.Collections.Generic;
@@ -133,6 +134,10 @@ public static partial class Scenes
         }
 
         Caption("Info", wifi, "Wireless transfer");
+        SessionTransmissionController transmission = Add<SessionTransmissionController>(wifi);
+        Add<SessionTransmitter>(wifi);
+        Set(transmission, "statusText", Label("Status", wifi));
+        Set(Add<WifiTransferViewFlat>(wifi), "transmissionController", transmission);
 
         GameObject dialogObject = Node("Dialog", canvas);
         DialogView dialog = Add<DialogView>(dialogObject);

@@ -92,6 +92,8 @@ public class SessionTransmitter : MonoBehaviour
     
     private System.IO.FileStream currentlyReceivingFileStream = null;
 
+    private UdpClient listenServer;
+
     [Serializable]
     struct FileSendingInfo
     {
@@ -138,7 +140,7 @@ public class SessionTransmitter : MonoBehaviour
             foreach (IPAddress broadcast in IPAddressUtility.GetBroadcastAdresses())
             {
                 broadcastIPPoint.Address = broadcast;
-                udpClient.Send(requestData, requestData.Length, new IPEndPoint(IPAddress.Broadcast,8888));
+                udpClient.Send(requestData, requestData.Length, new IPEndPoint(broadcastIPPoint.Address,8888));
             }
             
             // Expiry runs before this round's replies are read. A server that answered the
@@ -300,7 +302,7 @@ public class SessionTransmitter : MonoBehaviour
 
         currentState = SessionTransmissionController.WifiTransferState.WAITING_FOR_CONNECTIONS;
         
-        UdpClient listenServer = new UdpClient(8888);
+        listenServer = new UdpClient(8888);
 
         byte[] responseData = Encoding.UTF32.GetBytes(SystemInfo.deviceName);;
 
@@ -491,6 +493,7 @@ public class SessionTransmitter : MonoBehaviour
     public void Shutdown()
     {
         server.Stop();
+        listenServer?.Close();
     }
 
     private void OnDisable()
