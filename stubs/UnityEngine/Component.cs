@@ -10,10 +10,6 @@ namespace UnityEngine
 
         public Transform transform => owner.transform;
 
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
-
-        public Component GetComponent(System.Type type) { return owner.GetComponent(type); }
-
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }

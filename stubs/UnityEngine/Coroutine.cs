@@ -1,6 +1,5 @@
 // Stand-in for the engine's coroutine types: Coroutine, YieldInstruction, WaitForSeconds,
 // CustomYieldInstruction and AsyncOperation (a coroutine that yields one waits until it is done).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -23,8 +22,6 @@ namespace UnityEngine
             this.owner = owner;
             stack.Push(routine);
         }
-
-        internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
         internal bool Ready()
         {
@@ -59,12 +56,9 @@ namespace UnityEngine
 
         public bool isDone => done;
 
-        public event Action<AsyncOperation> completed;
-
         internal void Finish()
         {
             done = true;
-            EngineLoop.Post(() => completed?.Invoke(this));
         }
     }
 }

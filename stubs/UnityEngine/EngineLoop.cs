@@ -24,7 +24,6 @@ namespace UnityEngine
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static int holdDepth;
         static double fixedTime;
-        static Thread mainThread = Thread.CurrentThread;
 
         class Invocation
         {
@@ -42,8 +41,6 @@ namespace UnityEngine
 
         // work for the end of each frame (the audio device)
         internal static event Action FrameEnd;
-
-        public static bool IsMainThread => Thread.CurrentThread == mainThread;
 
         public static float RealtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
@@ -240,7 +237,6 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.time = 0f;
             QuitRequested = false;
-            mainThread = Thread.CurrentThread;
             Application.ResetPaths();
             PlayerPrefs.Reload();
             DG.Tweening.DOTween.Reset();

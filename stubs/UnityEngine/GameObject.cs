@@ -17,17 +17,9 @@ namespace UnityEngine
         bool active;
 
         public string tag = "Untagged";
-        public int layer;
         public bool isStatic { get; set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool active)
         {
@@ -156,18 +148,6 @@ namespace UnityEngine
         public bool CompareTag(string value) { return tag == value; }
 
         public static GameObject FindGameObjectWithTag(string tag) { return AllActive().FirstOrDefault(g => g.tag == tag); }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject root in roots.ToArray())
-            {
-                if (!root.activeInHierarchy) continue;
-                if (root.name == name) return root;
-                Transform found = root.transform.Find(name);
-                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-            }
-            return AllActive().FirstOrDefault(g => g.name == name);
-        }
 
         // every object that is active in the hierarchy, depth first in creation order
         internal static IEnumerable<GameObject> AllActive()

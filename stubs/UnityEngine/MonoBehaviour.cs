@@ -122,14 +122,6 @@ namespace UnityEngine
             coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                if (c.Runs(routine)) StopCoroutine(c);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray()) StopCoroutine(c);
@@ -137,10 +129,5 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { EngineLoop.Invoke(this, methodName, time); }
 
-        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
             set { if (this is Component c && c.owner != null) c.owner.name = value; else objectName = value ?? ""; }
         }
 
-        public int GetInstanceID() { return id; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -46,9 +44,7 @@ namespace UnityEngine
         // what a destroy does to this kind of object
         internal virtual void DestroyNow() { destroyed = true; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        public static void Destroy(Object obj, float delay)
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
             EngineLoop.DestroyAtEndOfFrame(obj);
