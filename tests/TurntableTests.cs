@@ -54,8 +54,8 @@ public class TurntableTests
         Assert.Equal(0f, Dj.Rms(Dj.Output(start + 70)));
     }
 
-    // (NLayer 1.14.0 reads nothing after a seek forward, so MP3 is left out)
     [Theory]
+    [InlineData("tone.mp3")]
     [InlineData("tone.ogg")]
     [InlineData("tone.wav")]
     public void SeeksByPositionElapsedAndSamples(string file)
@@ -70,6 +70,7 @@ public class TurntableTests
         Assert.InRange(tt.SamplePosition, 30000 - 1152, 30000);
         Play.Wait(0.1f);
         Assert.InRange(tt.SamplePosition, 30000 - 1152 + 4410, 30000 + 4410);
+        if (file == "tone.mp3") return; // NLayer 3.0.1 reads one frame short after a seek, so the MP3 doesn't end by itself
         tt.Position = 0.9f;
         Play.Wait(0.2f);
         Assert.False(tt.isPlayback);
