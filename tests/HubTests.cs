@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 public class HubTests
 {
-    const string Item = "Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#";
+    internal const string Item = "Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#";
 
     internal static string Library => Application.persistentDataPath + "/.v1Sessions";
 

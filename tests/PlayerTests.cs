@@ -13,8 +13,6 @@ using Object = UnityEngine.Object;
 
 public class PlayerTests
 {
-    const string Item = "Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#";
-
     static Session.MindSyncSettings Tones(bool binaural, bool isochronic, bool strobe)
     {
         return new Session.MindSyncSettings { UseBinauralBeats = binaural, UseIsochronicTones = isochronic, UseSlowStrobe = strobe, WakeFrequency = 10, TranceFrequency = 10, BringDownTime = 1, WakeUpTime = 1, BinauralBaseFrequency = 200 };
@@ -157,7 +155,7 @@ public class PlayerTests
         Library(new Session { Name = "Test", textScript = "0 | 1 | Again" });
         Hub();
         HubTests.OpenLibrary();
-        HubTests.Click(Item + "3");
+        HubTests.Click(HubTests.Item + "3");
         foreach (string toggle in new[] { "Toggle_Override", "Toggle_Loop", "Toggle_NoMenu" }) HubTests.Click("Canvas/SessionInfoMenuRoot/CustomSettings/" + toggle);
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Until(() => Object.FindObjectOfType<HypnoScriptPresenter>() != null && ScriptText() == "Again");
@@ -183,7 +181,7 @@ public class PlayerTests
         };
         GameObject prefab = Object.FindObjectOfType<SessionContainer>().session.mindMassagePrefab;
         typeof(MindMassage).GetField("BrainSyncSequence", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab.GetComponent<MindMassage>(), stages);
-        HubTests.Click(Item + "1");
+        HubTests.Click(HubTests.Item + "1");
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Until(() => Object.FindObjectOfType<Sinus>() != null);
         int start = Time.frameCount;
@@ -205,7 +203,7 @@ public class PlayerTests
         Library(new Session());
         Hub();
         HubTests.OpenLibrary();
-        HubTests.Click(Item + "2");
+        HubTests.Click(HubTests.Item + "2");
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Play.Wait(0.1f);
         Assert.Equal("journey", SceneManager.GetActiveScene().name);
@@ -333,7 +331,7 @@ public class PlayerTests
         HubTests.Click("Canvas/SettingsMenuRoot/Toggle_Sound");
         HubTests.Click("Canvas/SettingsMenuRoot/BackButton");
         HubTests.OpenLibrary();
-        HubTests.Click(Item + "3");
+        HubTests.Click(HubTests.Item + "3");
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Until(() => Object.FindObjectOfType<HypnoScriptPresenter>() != null && ScriptText() == "Go");
         Play.Wait(0.5f);

@@ -35,11 +35,11 @@ public class SessionFileTests
         Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Zero", "Tones", "Custom" }, items.Select(i => i.session.Title));
         Assert.Equal(new[] { "10 minutes", "11 seconds", "unknown", "2 minutes, 5 seconds", "1 hour" }, items.Select(i => i.session.getLengthFormatted()));
         TextMeshProUGUI features = Object.FindObjectOfType<SessionListHandler>().transform.parent.Find("SessionInfoMenuRoot/Features").GetComponent<TextMeshProUGUI>();
-        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#3");
+        HubTests.Click(HubTests.Item + "3");
         Assert.Equal("None", features.text);
         HubTests.Click("Canvas/SessionInfoMenuRoot/BackButton");
         HubTests.WaitFor(HubTests.LibraryLoaded);
-        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#4");
+        HubTests.Click(HubTests.Item + "4");
         Assert.Equal("isochronic tones, recorded audiofile", features.text);
     }
 

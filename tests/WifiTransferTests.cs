@@ -124,7 +124,7 @@ public class WifiTransferTests : IDisposable
         HubTests.Click(Wifi + "BackButton");
         HubTests.Click("Canvas/ImportOptionsMenuRoot/BackButton");
         Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Calm Evening" }, HubTests.OpenLibrary().Select(i => i.session.Title));
-        HubTests.Click("Canvas/LibraryMenuRoot/Scroll/Content/SessionItem(Clone)#3");
+        HubTests.Click(HubTests.Item + "3");
         HubTests.Click("Canvas/SessionInfoMenuRoot/PlayButton");
         Play.Wait(0.1f);
         Assert.Equal(HubTests.Library + "/calm.mmmcore", Object.FindObjectOfType<CustomSession>().sessionfile);

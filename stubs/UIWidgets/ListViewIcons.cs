@@ -58,7 +58,7 @@ namespace UIWidgets
                 go.transform.SetParent(transform, false);
                 ListViewIconsItemComponent item = go.AddComponent<ListViewIconsItemComponent>();
                 item.Icon = go.AddComponent<Image>();
-                item.owner = this;
+                item.listView = this;
                 item.index = items.Count;
                 items.Add(item);
             }

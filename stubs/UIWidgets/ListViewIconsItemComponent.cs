@@ -10,15 +10,15 @@ namespace UIWidgets
     public class ListViewIconsItemComponent : UIBehaviour, IPointerClickHandler
     {
         public Image Icon;
-        internal ListViewIcons owner;
+        internal ListViewIcons listView;
         internal int index;
 
         public void SetData(ListViewIconsItemDescription item) { Icon.sprite = item.Icon; }
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (owner.SelectedIndex == index) owner.Deselect(index);
-            else owner.Select(index);
+            if (listView.SelectedIndex == index) listView.Deselect(index);
+            else listView.Select(index);
         }
     }
 }

@@ -173,9 +173,9 @@ namespace UnityEngine
             invocations.Add(new Invocation { target = target, method = method, time = Time.time + delay });
         }
 
-        internal static void CancelInvokes(MonoBehaviour target, string method)
+        internal static void CancelInvokes(MonoBehaviour target)
         {
-            invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
+            invocations.RemoveAll(i => i.target == target);
         }
 
         internal static void DestroyAtEndOfFrame(Object o)

@@ -99,7 +99,7 @@ namespace UnityEngine
             }
             if (awoken) SendMessageNow("OnDestroy");
             StopAllCoroutines();
-            EngineLoop.CancelInvokes(this, null);
+            EngineLoop.CancelInvokes(this);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -128,6 +128,5 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) { EngineLoop.Invoke(this, methodName, time); }
-
     }
 }
