@@ -42,8 +42,6 @@ namespace UnityEngine
         // work for the end of each frame (the audio device)
         internal static event Action FrameEnd;
 
-        public static float RealtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-
         // runs the action on the main loop, in the next frame
         public static void Post(Action action) { mainThreadQueue.Enqueue(action); }
 

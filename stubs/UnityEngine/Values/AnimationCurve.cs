@@ -8,39 +8,11 @@ namespace UnityEngine
     {
         Keyframe[] k;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        // A copy, sorted by time.
-        public Keyframe[] keys
+        // A copy of the keys, sorted by time.
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])k.Clone();
-            set { k = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(k, (p, q) => p.time.CompareTo(q.time)); }
-        }
-
-        // Index of the new key, or -1 when a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < k.Length && k[i].time < key.time) i++;
-            if (i < k.Length && k[i].time == key.time) return -1;
-            var n = new Keyframe[k.Length + 1];
-            Array.Copy(k, n, i);
-            n[i] = key;
-            Array.Copy(k, i, n, i + 1, k.Length - i);
-            k = n;
-            return i;
-        }
-
-        // Smooth tangent: the slope between the neighbouring keys (or towards the only one).
-        public int AddKey(float time, float value)
-        {
-            int i = 0;
-            while (i < k.Length && k[i].time < time) i++;
-            float slope = 0f;
-            if (i > 0 && i < k.Length) slope = (k[i].value - k[i - 1].value) / (k[i].time - k[i - 1].time);
-            else if (i > 0) slope = (value - k[i - 1].value) / (time - k[i - 1].time);
-            else if (i < k.Length && k[i].time > time) slope = (k[i].value - value) / (k[i].time - time);
-            return AddKey(new Keyframe(time, value, slope, slope));
+            k = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(k, (p, q) => p.time.CompareTo(q.time));
         }
 
         // Cubic Hermite between the keys around t; held at the end values outside them.
