@@ -133,9 +133,30 @@ public class TurntableTests
     }
 
     [Fact]
+    public void ReportsADownloadThatEndsShortOrFails()
+    {
+        string music = Dj.Music("tone.mp3");
+        string file = Path.Combine(music, "tone.mp3");
+        Turntable tt = Dj.Start(file);
+        Dj.Hold();
+        List<string> events = Events(tt);
+        var listed = new Record(file, false, true); // its size is read now, then the file loses half
+        using (var f = File.OpenWrite(file)) f.SetLength(f.Length / 2);
+        tt.Play(listed);
+        Dj.Until(() => events.Contains("playback end"));
+        Assert.Contains(events, e => e.StartsWith("error"));
+        events.Clear();
+        tt.Streaming = false;
+        tt.Play(new Record(Path.Combine(music, "missing.mp3")));
+        Dj.Until(() => events.Contains("playback end"));
+        Assert.Contains(events, e => e.StartsWith("error"));
+    }
+
+    [Fact]
     public void CachesARecordAndPlaysItFromTheCache()
     {
-        string file = Path.Combine(Dj.Music("tone.ogg"), "tone.ogg");
+        string music = Dj.Music("tone.ogg", "tone.mp3");
+        string file = Path.Combine(music, "tone.ogg"), mp3 = Path.Combine(music, "tone.mp3");
         Turntable tt = Dj.Start(file);
         Dj.Hold();
         List<string> events = Events(tt);
@@ -149,6 +170,10 @@ public class TurntableTests
         tt.Play();
         Play.Wait(1.2f);
         Assert.Equal(new[] { "playback start", "audio start", "play time", "audio end", "playback end" }, events);
+        tt.Streaming = false;
+        tt.Cache(new Record(mp3));
+        Dj.Until(() => cached == 2);
+        Assert.Equal(File.ReadAllBytes(mp3), GlobalCache.Instance.GetData(mp3));
     }
 
     [Fact]

@@ -223,7 +223,7 @@ namespace Crosstales.DJ
       public override int ChunkSize
       {
          // Stored in KB and exposed in bytes. The setter rounds down, so 5000 bytes are stored as
-         // 4 KB, and values below 1024 bytes are stored as 0 KB.
+         // 4 KB, and values below 1024 bytes are stored as 1 KB.
          get => chunkSize * 1024;
          set
          {
@@ -237,7 +237,7 @@ namespace Crosstales.DJ
             }
             else
             {
-               chunkSize = value / 1024;
+               chunkSize = Mathf.Max(1, value / 1024);
             }
          }
       }
@@ -1030,7 +1030,8 @@ namespace Crosstales.DJ
                         Debug.Log("Clip: " + Record.Clip, this);
                      }
 
-                     unityPlayWithClip(Record.Clip);
+                     if (!cache)
+                        unityPlayWithClip(Record.Clip);
                   }
                }
             }
@@ -1250,6 +1251,11 @@ namespace Crosstales.DJ
                            break;
                         }
                      } while (_playback);
+
+                     // A response that ends before the file size has arrived fails like a broken
+                     // one, so the coroutine does not wait for bytes that never come.
+                     if (_playback && _ms.Length < _record.FileSize)
+                        throw new EndOfStreamException($"Only {_ms.Length} of {_record.FileSize} bytes received");
                   }
                }
             }
@@ -1381,8 +1387,8 @@ namespace Crosstales.DJ
                   bufferAvailable = false;
                   float bufferCurrentProgress = 0f;
                   bool buffered = false;
-                  // FileSize is read once, before the wait for isFileSizeLoaded below, so a size
-                  // that is still being fetched counts as zero and is reported as an invalid size.
+                  // FileSize reads the size itself when it is not loaded yet, so the wait for
+                  // isFileSizeLoaded below passes at once.
                   int bufferSize = (int)_record.FileSize;
 
                   // Automatic sizing makes the cache stream one KB larger than the file. For
@@ -1445,7 +1451,8 @@ namespace Crosstales.DJ
 
                         // Buffering continues until the whole file is in memory, because the
                         // decoders are created only after the full size has arrived. If the worker
-                        // stops early, the loop ends once playback goes false.
+                        // stops early, it reports an error and the loop ends once playback goes
+                        // false.
                         do
                         {
                            // Progress is bytes received over the expected size. For example,
@@ -1632,9 +1639,9 @@ namespace Crosstales.DJ
                            bufferAvailable = true;
                            onBufferingEnd(_record);
 
-                           // playback was set by onPlaybackStart; a Stop during the download
-                           // leaves it false, and decoding is skipped.
-                           if (playback && !stopped)
+                           // playback was set by onPlaybackStart (in cache mode it is false and
+                           // only stopped counts); a Stop during the download skips decoding.
+                           if ((playback || cache) && !stopped)
                            {
                               success = true;
                               if (Codec == AudioCodec.MP3_NLayer)
@@ -1810,7 +1817,9 @@ namespace Crosstales.DJ
                      }
                      else
                      {
-                        UnityEngine.Debug.Log($"Error while getting file size: {www.error}");
+                        error = true;
+                        errorMessage = $"{_record}{Environment.NewLine}Could not download the file: {www.error}";
+                        Debug.LogError(errorMessage, this);
                      }
                   }
                }
@@ -1996,8 +2005,12 @@ namespace Crosstales.DJ
                }
             }
 
+            // Nulled as well, so the audio thread stops writing into the disposed stream.
             if (DataStream != null)
+            {
                DataStream.Dispose();
+               DataStream = null;
+            }
 
             // onErrorInfo is raised here, once, instead of at each place that sets error, so
             // subscribers see one error per track.
@@ -2050,10 +2063,10 @@ namespace Crosstales.DJ
          if (nLayerReader != null)
          {
             // The buffer size is whole seconds times rate times channels plus a 256-float reserve.
-            // The cast to int in the callers drops the fractional second, so up to about one
-            // second of tail beyond the reserve is not decoded. For example, 10 s at 44100 Hz in
-            // stereo gives 882,256 floats.
-            int count = duration * SampleRate * Channels + sampleReserve;
+            // The callers cast the duration to int, which drops the fractional second, so one
+            // second more is taken to decode the tail as well. For example, 10.5 s at 44100 Hz in
+            // stereo gives 970,456 floats.
+            int count = (duration + 1) * SampleRate * Channels + sampleReserve;
             float[] tmpData = new float[count];
             int numRead = nLayerReader.ReadSamples(tmpData, 0, count);
             pcmData = new float[numRead];
@@ -2076,7 +2089,7 @@ namespace Crosstales.DJ
 
          if (nVorbisReader != null)
          {
-            int count = duration * SampleRate * Channels + sampleReserve;
+            int count = (duration + 1) * SampleRate * Channels + sampleReserve;
             float[] tmpData = new float[count];
             int numRead = nVorbisReader.ReadSamples(tmpData, 0, count);
             pcmData = new float[numRead];
@@ -2212,15 +2225,17 @@ namespace Crosstales.DJ
                         {
                            Destroy(ac);
                         }
+
+                        if (!cache)
+                        {
+                           onAudioEnd(_record);
+                        }
                      }
                      else
                      {
-                        Debug.LogError($"Could not load the record: {_record} ({(ac == null ? "fail" : ac.loadState.ToString())})", this);
-                     }
-
-                     if (!cache)
-                     {
-                        onAudioEnd(_record);
+                        errorMessage = $"Could not load the record: {_record} ({(ac == null ? "fail" : ac.loadState.ToString())})";
+                        Debug.LogError(errorMessage, this);
+                        onErrorInfo(_record, errorMessage);
                      }
                   }
                   else

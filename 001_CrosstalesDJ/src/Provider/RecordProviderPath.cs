@@ -215,8 +215,8 @@ namespace Crosstales.DJ.Provider
             CTPlayerPrefs.Save();
             base.OnDestroy();
 
-            // A running scan process or worker thread would keep writing into Records after this
-            // object is gone, so both are stopped.
+            // A running scan process, worker thread or watcher would keep writing into Records
+            // after this object is gone, so all are stopped.
             if (scanProcess?.HasExited == false)
             {
                 if (BaseConstants.DEV_DEBUG)
@@ -232,6 +232,8 @@ namespace Crosstales.DJ.Provider
 
                 worker.Abort();
             }
+
+            watcher?.Dispose();
         }
 
         /// <summary>
@@ -383,6 +385,8 @@ namespace Crosstales.DJ.Provider
                 {
                     scanProcess.Start();
                     scanProcess.BeginOutputReadLine();
+                    // Standard error is drained unread, so its lines cannot fill the pipe and block dir.
+                    scanProcess.BeginErrorReadLine();
                 }
                 catch (Exception ex)
                 {
@@ -398,6 +402,9 @@ namespace Crosstales.DJ.Provider
                     {
                         yield return null;
                     } while (!scanProcess.HasExited);
+
+                    // The output lines still on their way are taken in before the process is done with.
+                    scanProcess.WaitForExit();
 
                     // A nonzero exit code gives no error here, unlike scanUnix.
                     if (scanProcess.ExitCode == 0 && Config.DEBUG)
@@ -459,6 +466,9 @@ namespace Crosstales.DJ.Provider
 
                 if (started)
                 {
+                    // Standard error is read while find runs, so many error lines (e.g. "Permission
+                    // denied") cannot fill its pipe and block the process.
+                    System.Threading.Tasks.Task<string> errorOutput = scanProcess.StandardError.ReadToEndAsync();
                     do
                     {
                         yield return null;
@@ -474,16 +484,11 @@ namespace Crosstales.DJ.Provider
                     }
                     else
                     {
-
-                        // Standard error is read only after the process has exited, to explain the
+                        // Standard error, read to its end while the process ran, explains the
                         // failing exit code.
-                        using (StreamReader reader = scanProcess.StandardError)
-                        {
-                            errorMessage = "Could not scan the path: " + scanProcess.ExitCode + Environment.NewLine + reader.ReadToEnd();
-                            Debug.LogError(errorMessage, this);
-                            onErrorProvider(errorMessage);
-                        }
-
+                        errorMessage = "Could not scan the path: " + scanProcess.ExitCode + Environment.NewLine + errorOutput.Result;
+                        Debug.LogError(errorMessage, this);
+                        onErrorProvider(errorMessage);
                     }
 
                     if (WatchDog)
@@ -559,9 +564,10 @@ namespace Crosstales.DJ.Provider
         private void scanOutputHandler(object sendingProcess, DataReceivedEventArgs outLine)
         {
             // Each line is trimmed and must name an existing file, so blank lines and stray shell
-            // output are dropped.
-            if (!string.IsNullOrEmpty(outLine?.Data) && File.Exists(outLine.Data.Trim()))
-                Records.Add(new Model.Record(outLine.Data.Trim(), LoadTag, ReadFileSize));
+            // output are dropped. Bare names (dir without /s) are taken inside Path; full paths
+            // stay as they are.
+            if (!string.IsNullOrEmpty(outLine?.Data) && File.Exists(System.IO.Path.Combine(Path, outLine.Data.Trim())))
+                Records.Add(new Model.Record(System.IO.Path.Combine(Path, outLine.Data.Trim()), LoadTag, ReadFileSize));
         }
         /// <summary>
         /// Runs on the worker thread; exceptions are caught here because an exception on that
