@@ -60,5 +60,11 @@ public class DreamStarTests
         Vector3[] corners = { new Vector3(-.25f, -.5f, 0), new Vector3(-.25f, .5f, 0), new Vector3(2.25f, .5f, 0), new Vector3(2.25f, -.5f, 0) };
         for (int i = 0; i < 4; i++) Effects.Near(corners[i], line.vertices[i]);
         Assert.Equal(new[] { 0, 1, 2, 2, 3, 0 }, line.triangles);
+
+        // a strip through two points keeps its width at both ends
+        Mesh strip = null;
+        MeshGenerators.GenerateCurve(ref strip, new[] { new Vector3(), new Vector3(2, 0, 0) }, .5f, null);
+        Vector3[] ends = { new Vector3(0, .5f, 0), new Vector3(0, -.5f, 0), new Vector3(2, .5f, 0), new Vector3(2, -.5f, 0) };
+        for (int i = 0; i < 4; i++) Effects.Near(ends[i], strip.vertices[i]);
     }
 }

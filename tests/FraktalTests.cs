@@ -53,6 +53,11 @@ public class FraktalTests
         generator.Iteration_Cutoff = 2;
         generator.CreateFractal();
         Assert.Equal(9 * 4, Effects.Vertices(generator.GetComponent<LargeMeshCombiner>()).Length);
+
+        // growing without a reset adds its pieces to the built ones, each once
+        generator.StartGrowing(0, true);
+        Play.Wait(0.5f);
+        Assert.Equal(18 * 4, Effects.Vertices(generator.GetComponent<LargeMeshCombiner>()).Length);
     }
 
     [Fact]
@@ -73,6 +78,16 @@ public class FraktalTests
         Assert.Contains("freeze", generator.Warnings);
         Assert.Empty(Effects.Vertices(combiner));
 
+        // growth is refused the same way unless warnings are ignored, and stopping ends it
+        generator.StartGrowing();
+        Assert.False(generator.IsGrowing);
+        generator.ignoreWarnings = true;
+        generator.StartGrowing();
+        Assert.True(generator.IsGrowing);
+        Assert.NotEmpty(Effects.Vertices(combiner));
+        generator.StopGrowing();
+        Assert.False(generator.IsGrowing);
+
         generator.Iterations = 2;
         generator.Iteration_Cutoff = 4;
         generator.CreateFractal();
@@ -82,10 +97,15 @@ public class FraktalTests
     [Fact]
     public void FraktalGrowingGrowsInStepsPausesAndRepeats()
     {
-        FraktalGenerator generator = null;
+        FraktalGenerator generator = null, bare = null;
         FraktalGrowing growing = null;
         Effects.Load(() =>
         {
+            // a growing component that is given no generator finds the one beside it
+            bare = Managed(2);
+            FraktalGrowing found = bare.gameObject.AddComponent<FraktalGrowing>();
+            found.OnFinishedGrowing = new UnityEvent();
+            found.PlayOnAwake = true;
             generator = Managed(2);
             growing = generator.gameObject.AddComponent<FraktalGrowing>();
             growing.generator = generator;
@@ -100,6 +120,7 @@ public class FraktalTests
         growing.OnFinishedGrowing.AddListener(() => atFinish.Add(Effects.Vertices(combiner).Length));
 
         Assert.Equal(4 * 4, Effects.Vertices(combiner).Length);
+        Assert.NotEmpty(Effects.Vertices(bare.GetComponent<LargeMeshCombiner>()));
         Play.Wait(0.15f);
         Assert.Equal(8 * 4, Effects.Vertices(combiner).Length);
 
@@ -139,5 +160,10 @@ public class FraktalTests
         native.FraktalPattern.transform.GetChild(0).localPosition = new Vector3(4, 0, 0);
         Play.Wait(0.1f);
         Assert.Contains(combiner.Slots[0].sharedMesh.vertices, v => (v - new Vector3(4.25f, 0.25f, 0)).magnitude < 1e-4f);
+
+        // a fourth child: 1 + 4 + 16 + 64 pieces
+        Effects.Node("Child", native.FraktalPattern.gameObject);
+        Play.Wait(0.1f);
+        Assert.Equal(85 * 4, combiner.Slots[0].sharedMesh.vertexCount);
     }
 }

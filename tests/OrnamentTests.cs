@@ -37,6 +37,12 @@ public class OrnamentTests
             (typeof(Spiral), a => ((Spiral)a).SpiralPower = 100, 10, 3, new Vector3(8 * S3, 0, 8 * C3)),
             (typeof(Box), a => ((Box)a).autosquare = true, 10, 4, new Vector3(0, 0, 0)),
             (typeof(Curve), a => ((Curve)a).Points = new List<Vector3> { new Vector3(), new Vector3(10, 0, 0) }, 10, 1, new Vector3(10, 0, 0)),
+            (typeof(Curve), a =>
+            {
+                ((Curve)a).MeshcountFit = true;
+                ((Curve)a).Points = Enumerable.Range(0, 5).Select(x => new Vector3(x, 0, 0)).ToList();
+                a.GetComponent<OrnamentCrystal>().ClampRange = true;
+            }, 5, 3, new Vector3(3, 0, 0)),
             (typeof(HowToCreate), a => { }, 10, 0, new Vector3(5, 10, 5)),
             (typeof(Sphere_Wave), a => { }, 10, 0, new Vector3(0, 5, 0)),
         };

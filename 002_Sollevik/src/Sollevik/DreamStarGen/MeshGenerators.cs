@@ -116,6 +116,9 @@ namespace Sollevik.DreamStarGen
                 }
                 else
                 {
+                    // Two points: the pairs stand square to the one segment; the end pair below
+                    // takes this mid too.
+                    mid = -dir1.normalized;
                     vertices2.Add(A + mid * Width);
                     vertices2.Add(A - mid * Width);
                 }

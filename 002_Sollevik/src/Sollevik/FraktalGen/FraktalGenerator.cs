@@ -167,9 +167,12 @@ namespace Sollevik.FraktalGen
 
             if (AutoUpdate_Cooldown <= 0.0f)
             {
+                if (ErrorHandling()) return; //check for null refs
+
                 int cur_Iterations = Iterations;
                 // The preview temporarily caps depth to stay within AutoUpdateMaximum pieces and
-                // hides the lowest levels. The user's settings are restored afterwards.
+                // hides the lowest levels. The user's settings are restored afterwards, also when
+                // the preview is refused.
                 Iterations = CalculateMaxIterations(AutoUpdateMaximum);
 
                 int c_Iteration_Cutoff = Iteration_Cutoff;
@@ -178,14 +181,14 @@ namespace Sollevik.FraktalGen
                 AutoUpdate_Cooldown = 2.0f;
                 //Update at intervalls only:
 
-                if (ErrorHandling()) return; //check for null refs
-                if (GenerationNotSafety()) return;
+                if (!GenerationNotSafety())
+                {
+                    CreateFractal();
 
-                CreateFractal();
-
-                // The pattern is shown again so it stays editable in the scene after the preview
-                // build.
-                FraktalPattern.gameObject.SetActive(true);
+                    // The pattern is shown again so it stays editable in the scene after the
+                    // preview build.
+                    FraktalPattern.gameObject.SetActive(true);
+                }
 
                 Iterations = cur_Iterations;
                 Iteration_Cutoff = c_Iteration_Cutoff;
@@ -358,7 +361,8 @@ namespace Sollevik.FraktalGen
 
             if (ErrorHandling()) return; //check for null refs
 
-            if (!noreset) Reset();
+            // Pieces a build left in the list are already combined, so noreset only drops them.
+            if (!noreset) Reset(); else cleanupMesh();
             FraktalPattern.gameObject.SetActive(false);
 
             StartCoroutine(fraktalgrowing(FraktalPattern, FraktalPattern.localPosition, FraktalPattern.localRotation, FraktalPattern.localScale));
@@ -366,6 +370,7 @@ namespace Sollevik.FraktalGen
         public void StopGrowing()
         {
             StopAllCoroutines();
+            IsGrowing = false;
         }
         public void PauseGrowing()
         {
@@ -402,10 +407,9 @@ namespace Sollevik.FraktalGen
             int iterationborder = CalculateTotalPieces(Iterations);
             int cutoffcount = CalculateTotalPieces(Iteration_Cutoff - 1);
 
-            IsGrowing = true;
+            if (!ignoreWarnings && GenerationNotSafety()) yield break;
 
-            // IsGrowing is already true here. If this check aborts, IsGrowing stays true.
-            if (GenerationNotSafety()) yield break;
+            IsGrowing = true;
 
             int piecestogrow = PiecesEachGrowth;
 

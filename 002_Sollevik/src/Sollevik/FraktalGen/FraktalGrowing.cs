@@ -80,6 +80,8 @@ namespace Sollevik.FraktalGen
         }
         private void OnEnable()
         {
+            // Outside the editor the gizmo never looks the generator up.
+            if (!generator) generator = GetComponent<FraktalGenerator>();
             _Reset();
 
             if (PlayOnAwake) _Play();

@@ -95,8 +95,9 @@ namespace Sollevik.OrnamentGenerator
         public override bool ErrorHandling()
         {
             bool ret = false;
+            Errors = "";
 
-            if(Algorithms == null)
+            if(Algorithms == null || Algorithms.Length == 0)
             {
                 Errors = "Impossible to create Pattern. No Algorithm assigned\n";
 

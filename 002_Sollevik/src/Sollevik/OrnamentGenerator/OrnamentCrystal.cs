@@ -458,6 +458,7 @@ namespace Sollevik.OrnamentGenerator
                 combiner = this.gameObject.AddComponent<LargeMeshCombiner>();
 
             bool ret = false;
+            Errors = "";
 
             // All checks run, but each failure overwrites Errors, so only the last message is
             // kept.

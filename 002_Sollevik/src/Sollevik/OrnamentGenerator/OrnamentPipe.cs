@@ -100,6 +100,7 @@ namespace Sollevik.OrnamentGenerator
 
 
             bool ret = false;
+            Errors = "";
 
             if (Algorithms == null)
             {

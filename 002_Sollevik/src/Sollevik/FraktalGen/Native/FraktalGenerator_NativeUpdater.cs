@@ -70,7 +70,7 @@ namespace Sollevik.FraktalGen.Native
         // Update is called once per frame
         void Update()
         {
-            if (skips >= 0)
+            if (skips > 0)
             {
                 skips--;
                 return;
@@ -101,9 +101,10 @@ namespace Sollevik.FraktalGen.Native
                     childmatrices = new List<Matrix4x4>();
 
                 // Rebuilds the cache to match the child count so the indexed comparison below
-                // stays in range.
+                // stays in range. An added or removed child changes the fractal.
                 if (childmatrices.Count != count)
                 {
+                    hasChanged = true;
                     childmatrices.Clear();
                     for (int i = 0; i < count; i++)
                     {

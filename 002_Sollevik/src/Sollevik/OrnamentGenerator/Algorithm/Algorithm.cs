@@ -423,7 +423,8 @@ namespace Sollevik.OrnamentGenerator.Algorithm
         public bool MeshcountFit;
 
         /// <summary>
-        /// MeshcountFit makes each point one mesh with an iteration step of 1.
+        /// MeshcountFit makes each point one mesh: the iteration step is 1, or the point count
+        /// / 100 with ClampRange, so the pieces lie one point apart.
         /// </summary>
         public override void Initialize(OrnamentCrystal Generator)
         {
@@ -436,7 +437,7 @@ namespace Sollevik.OrnamentGenerator.Algorithm
                 // Generator is dereferenced only when MeshcountFit is set, so a null generator is
                 // accepted otherwise.
                 Generator.MeshCount = Points.Count;
-                Generator.IterStep = 1;
+                Generator.IterStep = Generator.ClampRange ? Points.Count * 0.01f : 1;
             }
             if (Step < 0)
                 Step = 1;

@@ -284,8 +284,8 @@ namespace Sollevik.OrnamentGenerator.Native
                     use.LaunchAlgorithm((1f / RealCount) * IterStep, ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
                 }
 
-                // Non-forced polling: returns false while the job is still running, and the
-                // coroutine waits a frame.
+                // Forced: the algorithm job is completed before the coroutine yields, so no
+                // algorithm job runs when CleanMemory frees the shared arrays.
                 while (!use.AttemptCompletion(true))
                 {
                     yield return null;
@@ -512,7 +512,7 @@ namespace Sollevik.OrnamentGenerator.Native
         void FixedUpdate()
         {          
 
-            if(skips >= 0)
+            if(skips > 0)
             {
                 skips--;
                 return; 

@@ -32,6 +32,7 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
         public float Ascension;
 
         NativeCircle_Job job;
+        NativeCircle_Data lastValues;
 
         public override void Algorithm(float I, ref NativeArray<Vector3> positionData, ref NativeArray<Vector3> rotationData, ref NativeArray<Vector3> scaleData, OrnamentGenerator_Native Generator)
         {
@@ -65,16 +66,15 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
         }
 
         /// <summary>
-        /// Change detection compares a sum, so opposite changes that cancel out, e.g. Radius +1 and
-        /// Step -1, go unnoticed.
+        /// Compares each setting with the last check.
         /// </summary>
         public override bool ValueChanged()
         {         
-            float Sum = Radius + Step + Ascension;
+            NativeCircle_Data values = new NativeCircle_Data(this);
 
-            if (!Sum.Equals(checkSum))
+            if (!values.Equals(lastValues))
             {
-                checkSum = Sum;
+                lastValues = values;
                 return true;
             }
 

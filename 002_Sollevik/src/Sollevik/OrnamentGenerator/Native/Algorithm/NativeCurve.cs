@@ -30,6 +30,7 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
         public List<Vector3> Points;
 
         NativeCurve_Job job;
+        NativeCurve_Data lastValues;
 
         public override void Algorithm(float I, ref NativeArray<Vector3> positionData, ref NativeArray<Vector3> rotationData, ref NativeArray<Vector3> scaleData, OrnamentGenerator_Native Generator)
         {
@@ -85,11 +86,11 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
 
         public override bool ValueChanged()
         {
-            float Sum = Step + ResolitionDistance;
+            NativeCurve_Data values = new NativeCurve_Data(this);
            
-            if (!Sum.Equals(checkSum))
+            if (!values.Equals(lastValues))
             {
-                checkSum = Sum;
+                lastValues = values;
                 return true;
             }
 
