@@ -53,6 +53,22 @@ public class HubTests
         return Object.FindObjectsOfType<SessionContainer>();
     }
 
+    // a type of no session: a file holding it must not make one
+    [Serializable]
+    internal class Foreign
+    {
+        internal static bool Made;
+
+        [System.Runtime.Serialization.OnDeserialized]
+        void Done(System.Runtime.Serialization.StreamingContext context) { Made = true; }
+    }
+
+    internal static void WriteForeign(string path)
+    {
+        Foreign.Made = false;
+        using (FileStream file = File.Create(path)) new BinaryFormatter().Serialize(file, new Foreign());
+    }
+
     static void AddCalmToLibrary()
     {
         lzip.decompress_File("tests/data/calm.torrador", Library, null, null, null, null);
@@ -108,8 +124,11 @@ public class HubTests
         File.SetLastWriteTime(Library + "/calm.mmmcore", DateTime.Now.AddHours(-1));
         File.Copy("tests/data/old.mmmcore", Library + "/old.mmmcore");
         File.WriteAllText(Library + "/broken.mmmcore", "not a session");
+        WriteForeign(Library + "/foreign.mmmcore");
+        Directory.CreateDirectory(Application.persistentDataPath + "/v1Sessions"); // the folder of old versions, beside the library
 
         SessionContainer[] items = OpenLibrary();
+        Assert.False(Foreign.Made);
         Assert.Equal(new[] { "Mind Massage", "Spiral Journey", "Old Beach", "Calm Evening" }, items.Select(i => i.session.Title));
         Assert.Equal(new[] { 600f, 11f, 90f, 15f }, items.Select(i => i.session.Length));
         Assert.Equal("4x4", Play.Find<Image>(Item + "4/Image").sprite.name);

@@ -88,6 +88,13 @@ public class PlayerTests
         return Enumerable.Range(0, pcm.Length / 240).Select(i => pcm.Skip(i * 240).Take(240).Max(Math.Abs)).ToArray();
     }
 
+    // the frequency of a tone from its first and last rising zero crossings, to a fraction of a sample
+    static double Pitch(float[] pcm)
+    {
+        double[] rises = Enumerable.Range(1, pcm.Length - 1).Where(i => pcm[i - 1] < 0 && pcm[i] >= 0).Select(i => i - 1 + pcm[i - 1] / (double)(pcm[i - 1] - pcm[i])).ToArray();
+        return 48000 * (rises.Length - 1) / (rises.Last() - rises.First());
+    }
+
     [Fact]
     public void PlaysASessionFileWithItsAudioScriptSpiralAndMindSync()
     {
@@ -118,8 +125,8 @@ public class PlayerTests
 
         // the audio (440 Hz) ends after 1 s; the tones go on: 200 Hz -+ 5 Hz in the two channels
         Assert.InRange(Dj.Frequency(Dj.Output(start + 10, start + 50)), 430f, 450f);
-        Assert.InRange(Dj.Frequency(Dj.Output(start + 70, start + 140, 0)), 193f, 197f);
-        Assert.InRange(Dj.Frequency(Dj.Output(start + 70, start + 140, 1)), 203f, 207f);
+        Assert.InRange(Pitch(Dj.Output(start + 70, start + 140, 0)), 194.95, 195.05);
+        Assert.InRange(Pitch(Dj.Output(start + 70, start + 140, 1)), 204.95, 205.05);
         Until(InHub);
         Assert.InRange(Time.frameCount - start, 149, 151);
     }
@@ -226,11 +233,13 @@ public class PlayerTests
         MenuManager menu = Object.FindObjectOfType<MenuManager>();
         CanvasGroup panel = menu.MenuGameObject.GetComponent<CanvasGroup>();
         Transform effects = Play.Find<Transform>("Effects");
+        Assert.Null(Commands.Find("PlayerRig/Controller/FallbackRemoteRoot"));
         Commands.Run("key Escape");
         Play.Wait(0.3f);
         Assert.InRange(panel.alpha, 0.1f, 0.99f);
         Play.Wait(0.3f);
         Assert.Equal(1f, panel.alpha);
+        Assert.NotNull(Commands.Find("PlayerRig/Controller/FallbackRemoteRoot"));
 
         HubTests.Click("Menu/Panel/LockSpiralRow/Toggle_LockSpiral");
         Assert.Equal("MainCamera", effects.parent.name);
@@ -321,6 +330,20 @@ public class PlayerTests
         Assert.Equal(Dj.Output(Time.frameCount - 20, Time.frameCount, 0), Dj.Output(Time.frameCount - 20, Time.frameCount, 1));
         Assert.InRange(Envelope(Time.frameCount - 20, Time.frameCount, 0).Min(), 0f, 0.01f);
         Assert.Null(Object.FindObjectOfType<BlinkManager>());
+        // it sounds and falls silent 10 times a second, the rate of its beats
+        Play.Wait(0.5f);
+        float[] envelope = Envelope(Time.frameCount - 60, Time.frameCount, 0);
+        Assert.InRange(Enumerable.Range(1, envelope.Length - 1).Count(i => envelope[i - 1] < 0.01f && envelope[i] >= 0.01f), 9, 11);
+
+        // the strobe alone, on beats of 7.5 Hz: the images flip 15 times a second
+        var strobe = Tones(false, false, true);
+        strobe.WakeFrequency = strobe.TranceFrequency = 7.5f;
+        PlayFile(new Session { mindSyncSettings = strobe });
+        Until(() => Object.FindObjectOfType<BlinkManager>()?.TurnedOn == true);
+        Play.Wait(0.5f);
+        Image left = Play.Find<Image>("BrainSyncDown/Strobe/LeftImage2D");
+        float[] alphas = Enumerable.Range(0, 240).Select(i => { EngineLoop.RunFrame(); return left.color.a; }).ToArray();
+        Assert.InRange(Enumerable.Range(1, 239).Count(i => alphas[i] != alphas[i - 1]), 59, 61);
 
         // with sound and strobe switched off in the hub's settings, a session with all three has none
         Library(new Session { Name = "Test", textScript = "0 | 1 | Go", mindSyncSettings = Tones(true, true, true) });

@@ -181,6 +181,12 @@ public class SessionMakerTests
         Pick(path);
         Run("click " + Ribbon + "LoadButton");
         Assert.Equal("New words", Input(Info + "Description"));
+
+        // a file holding no session makes nothing of what it holds
+        HubTests.WriteForeign(files + "/foreign.torrador");
+        Pick(files + "/foreign.torrador");
+        Run("click " + Ribbon + "LoadButton");
+        Assert.False(HubTests.Foreign.Made);
     }
 
     [Fact]
@@ -320,6 +326,9 @@ public class SessionMakerTests
             Assert.Equal("Text cannot be parsed.", Play.Find<TextMeshProUGUI>(Script + "Length").text);
         }
         Assert.Equal("0 | 5 | Breathe in\n5 | 70 | Let go", CurrentSessionModel.TextScript);
+        Run("type " + Script + "Input");
+        Assert.Equal("Text is empty, feature is unused.", Play.Find<TextMeshProUGUI>(Script + "Length").text);
+        Assert.Empty(CurrentSessionModel.TextScript);
     }
 
     [Fact]

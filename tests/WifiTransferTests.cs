@@ -204,6 +204,23 @@ public class WifiTransferTests : IDisposable
             };
             var requested = new List<string>();
             OpenWifiImport();
+            // a connection that drops in the middle of a file leaves nothing behind for the next one
+            Object.FindObjectOfType<SessionTransmitter>().ConnectToServer("127.0.0.1");
+            int first = 0;
+            WaitFor(() =>
+            {
+                while (first == 0 && server.GetNextMessage(out Telepathy.Message message)) if (message.eventType == Telepathy.EventType.Connected) first = message.connectionId;
+                return first != 0;
+            });
+            var part = new MemoryStream();
+            var partInfo = new BinaryWriter(part);
+            partInfo.Write("calm");
+            partInfo.Write(100L);
+            foreach (byte[] data in new[] { Encoding.UTF32.GetBytes("TORRADOR_FILE_START_GO!"), part.ToArray(), new byte[10] }) server.Send(first, data);
+            WaitFor(() => File.Exists(Play.DataPath + "/TransmittableSession.torrador"));
+            server.Stop();
+            server.Start(47112);
+            Thread.Sleep(500);
             Object.FindObjectOfType<SessionTransmitter>().ConnectToServer("127.0.0.1");
             WaitFor(() =>
             {

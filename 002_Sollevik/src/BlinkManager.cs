@@ -87,10 +87,10 @@ public class BlinkManager: MonoBehaviour {
         // Frequency higher than frame rate => sine of accumulated timer
         if (Frequency > Application.targetFrameRate) {
             // The timer grows by Frequency per second, and the sine's sign flips each whole unit,
-            // so the images flip Frequency times a second.
+            // so the images flip Frequency times a second; it wraps by the sine's period of 2.
             newStrobeMethodTimer += Frequency * Time.deltaTime;            
-            while(newStrobeMethodTimer > Frequency) {
-                newStrobeMethodTimer -= Frequency;
+            while(newStrobeMethodTimer > 2.0) {
+                newStrobeMethodTimer -= 2.0;
             }
             
             float strobe = Mathf.Sin((float)(Mathf.PI * newStrobeMethodTimer));

@@ -27,6 +27,12 @@ public class ImpressManager : MonoBehaviour
         {
             filepath = downloadFilePath;
         }
+        else if (!File.Exists(filepath))
+        {
+            // A built player has no project folder: the bundled text is read as a resource.
+            targetText.text = Resources.Load<TextAsset>("legal/legal").text;
+            return;
+        }
         StreamReader reader = new StreamReader(filepath);
         string text = reader.ReadToEnd();
         targetText.text = text;

@@ -103,6 +103,11 @@ public class MenuManager : MonoBehaviour
         vrManager = GameObject.FindObjectOfType<TorradorVrManager>();
     }
 
+    private void OnDestroy()
+    {
+        CardboardMagnetSensor.OnCardboardTrigger -= OnCardBoardTrigger;
+    }
+
     void OnCardBoardTrigger()
     {
         if (!isMenuOpen)

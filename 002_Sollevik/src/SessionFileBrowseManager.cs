@@ -171,9 +171,10 @@ public class SessionFileBrowseManager : MonoBehaviour
     {
         dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile) + SLASH + "Downloads";
         if (Application.platform == RuntimePlatform.IPhonePlayer){
-            // no IOS system folder to search - only app folder is accessbile
-            //iOS devices will show an error, try to avoid this if possible
-            
+            // no IOS system folder to search - only app folder is accessbile, which is listed instead
+            if (!Directory.Exists(dir)){
+                SetStartingDirectory();
+            }
         } else { //android
             if (!Directory.Exists(dir)){
                 SetStartingDirectory();
@@ -193,7 +194,10 @@ public class SessionFileBrowseManager : MonoBehaviour
         } else {
             var customdir = dir + SLASH + "torrador_imports";
             if(!Directory.Exists(customdir)){
-                var newdir = Directory.CreateDirectory(customdir);
+                DirectoryInfo newdir = null;
+                try {
+                    newdir = Directory.CreateDirectory(customdir);
+                } catch (System.Exception) { }
                 if(newdir != null && newdir.Exists){
                     Debug.Log(newdir.Name + "successfully created");
                     dir = customdir;

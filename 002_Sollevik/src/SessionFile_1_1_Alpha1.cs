@@ -74,7 +74,8 @@ public class Session_1_1_Alpha1
 }
 
 /// <summary>
-/// Maps the stored type name "Session" onto Session_1_1_Alpha1; any other name returns null.
+/// Maps the stored type name "Session" onto Session_1_1_Alpha1; any other name is bound as in a
+/// session file.
 /// </summary>
 internal class typeconvertor : SerializationBinder
 {
@@ -91,6 +92,6 @@ internal class typeconvertor : SerializationBinder
 
         Debug.Log("typeName : ");
 
-        return typeToDeserialize;
+        return new SessionManager.SessionFileBinder().BindToType(assemblyName, typeName);
     }
 }

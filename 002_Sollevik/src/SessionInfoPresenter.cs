@@ -79,6 +79,7 @@ public class SessionInfoPresenter : MonoBehaviour
         var sessionFile = sessionPath;
         var sessionFolder = sessionLibraryPath + "/" + Path.GetFileNameWithoutExtension(sessionFile) + "/";
         var bf = new BinaryFormatter();
+        bf.Binder = new SessionManager.SessionFileBinder();
         FileStream file = File.Open(sessionFile, FileMode.Open); //sessionToUse is absolute path
 
         Session s = (Session)bf.Deserialize(file);

@@ -71,7 +71,7 @@ public class SessionListHandler : MonoBehaviour
         var sessionLibraryPath = Application.persistentDataPath + "/.v1Sessions"; //notice the dot
         yield return Ninja.JumpBack;
 
-        if (Directory.Exists(torradorFilesDirPath))
+        if (Directory.Exists(torradorFilesDirPath) && !Directory.Exists(sessionLibraryPath))
         {
             Directory.Move(torradorFilesDirPath, sessionLibraryPath);
         }
@@ -97,6 +97,7 @@ public class SessionListHandler : MonoBehaviour
                     Session_1_1 session = null;
 
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new SessionManager.SessionFileBinder();
                     FileStream filestream = File.Open(sessionToUse, FileMode.Open); //sessionToUse is absolute path
                     session = null;
 

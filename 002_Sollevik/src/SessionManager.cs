@@ -151,10 +151,15 @@ public class SessionManager : MonoBehaviour {
             Debug.LogError(e.Message);
         }
 
-        // If deserialization threw, session stays null and the first member access below throws.
+        // If deserialization threw, session stays null and the session is left for the hub.
         session = sessionData;
 
         sessionFileStream.Close();
+        if (session == null)
+        {
+            QuitSession();
+            return;
+        }
 
         GeneralManager gm = FindObjectOfType<GeneralManager>();
 
@@ -510,7 +515,7 @@ public class SessionManager : MonoBehaviour {
     }
 
     //restricts session file contents to the session data types of this program and plain values
-    private sealed class SessionFileBinder : SerializationBinder
+    internal sealed class SessionFileBinder : SerializationBinder
     {
         public override System.Type BindToType(string assemblyName, string typeName)
         {

@@ -327,6 +327,7 @@ public class SessionTransmitter : MonoBehaviour
 
             yield return new WaitForSeconds(0.1f);
         }
+        listenServer.Close();
         
         yield return 0;
     }
@@ -483,6 +484,12 @@ public class SessionTransmitter : MonoBehaviour
 
             yield return new WaitForSeconds(0.1f);
         }
+
+        // A file still being received when the connection drops is given up, so the next
+        // connection starts afresh.
+        currentlyReceivingFileStream?.Close();
+        currentlyReceivingFileStream = null;
+        _fileTransferState = FileTransferState.IDLE;
     }
 
     private void SetStatusString(string status)
@@ -618,7 +625,7 @@ public class SessionTransmitter : MonoBehaviour
         // The copy keeps later changes to the caller's array from changing which requests are
         // accepted.
         offeredFileList = filesToBeTransmitted != null ? (string[]) filesToBeTransmitted.Clone() : new string[0];
-        StartCoroutine(SendFileListNow(filesToBeTransmitted));
+        StartCoroutine(SendFileListNow(offeredFileList));
     }
 
     /// <summary>

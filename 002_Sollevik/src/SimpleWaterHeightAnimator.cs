@@ -33,6 +33,8 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
     //Part 2 of the tween
     private void OnOscillationPeak()
     {
+        // A destroyed animator starts no further tween.
+        if (!this) return;
         float destination;
         // Alternates targets: above the middle it heads down, otherwise up.
         if (currentHeight > StartY)

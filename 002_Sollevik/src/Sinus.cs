@@ -62,8 +62,8 @@ public class Sinus : MonoBehaviour {
             //This puts a pulse on top of the main loop (including being involved in the constant intensity), so that what would be a simple binaural is now an isochronic while retaining the left/right flavor
             phaseIso = phaseIso + incrementIso;
             if(useIsochronics) {
-                // Uses the raw sine, so amplitude swings negative for half of each pulse cycle.
-                constantIntesity = tempGain * System.Math.Sin(phaseIso);
+                // The tone sounds in the positive half of each pulse cycle and is off in the other.
+                constantIntesity = tempGain * System.Math.Max(0.0, System.Math.Sin(phaseIso));
             }
 
             // this is where it puts in the main sine value into the left and right channel explicitly, taking into account both the binaural offset and the optional isochronic modulation
@@ -74,11 +74,11 @@ public class Sinus : MonoBehaviour {
             //resetting is necessary to avoid floating-point precision problems
             if (phaseLeft > (System.Math.PI * 2))
             {
-                phaseLeft = 0;
+                phaseLeft -= System.Math.PI * 2;
             }
             if (phaseRight > (System.Math.PI * 2))
             {
-                phaseRight = 0;
+                phaseRight -= System.Math.PI * 2;
             }
         }
     }

@@ -8,7 +8,7 @@ using UnityEngine.Assertions.Comparers;
 public class TextScriptViewModel : MonoBehaviour {
 	/// <summary>
 	/// Checks a script of lines "start | stay | text", shows its total length and stores it in the
-	/// session only when every line is valid.
+	/// session only when every line is valid, or when it is empty.
 	/// </summary>
 	private const string textLengthEmpty = "Text is empty, feature is unused.";
 	private const string textLengthError = "Text cannot be parsed.";
@@ -112,6 +112,9 @@ public class TextScriptViewModel : MonoBehaviour {
 		string textScript = ScriptingInput;
 		if (string.IsNullOrEmpty(textScript)) {
 			LengthInfo = textLengthEmpty;
+			// An emptied script leaves the session too.
+			if (!string.IsNullOrEmpty(CurrentSessionModel.TextScript))
+				CurrentSessionModel.TextScript = textScript;
 			return;
 		}
 

@@ -55,11 +55,7 @@ public class TorradorCameraConfig : MonoBehaviour {
             }
             Debug.Log("TRACE: SetupCamera:50");
             var vrmanager = GameObject.FindObjectOfType<TorradorVrManager>();
-            if(vrmanager == null)
-            {
-                return;
-            }
-            if (nonVrDependentFov > 0 && vrmanager.CurrentVrPlatform == TorradorVrManager.VrPlatform.NONE)
+            if (vrmanager != null && nonVrDependentFov > 0 && vrmanager.CurrentVrPlatform == TorradorVrManager.VrPlatform.NONE)
             {
                 if (camera != null)
                 {

@@ -62,9 +62,9 @@ public static class TorradorFileHandler
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new FinalSessionBinder();
-                FileStream fileStream = System.IO.File.Open(filename, FileMode.Open);
-                FinalSessionDescription fileData = (FinalSessionDescription)bf.Deserialize(fileStream);
-                fileStream.Close();
+                FinalSessionDescription fileData;
+                using (FileStream fileStream = System.IO.File.Open(filename, FileMode.Open))
+                    fileData = (FinalSessionDescription)bf.Deserialize(fileStream);
                 byte[] ki = Encoding.UTF32.GetBytes(fileData.Name + "MindMelt");
                 String torradorName = Path.GetFileNameWithoutExtension(filename);
                 DecryptSession(targetFolder + "/" + torradorName + ".mmmmm", ki);

@@ -14,7 +14,7 @@ public class VrHandRepresentation : MonoBehaviour {
 
     private void OnEnable()
     {
-        RefreshRepresentation(true);
+        SetVisibility(visible);
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace OldSessionmaker
 				if (txt.EndsWith("\r\n") || txt.EndsWith("\n") || txt.EndsWith("\r"))
 				{
 					//Append the previous length to this line
-					txt = txt + lastLength + " | ";
+					txt = txt + lastLength.ToString(System.Globalization.CultureInfo.InvariantCulture) + " | ";
 					ScriptingInput.text = txt;
 				}
 			}

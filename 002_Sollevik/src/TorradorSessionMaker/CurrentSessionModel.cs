@@ -247,6 +247,7 @@ namespace TorradorSessionMaker {
                     _sessionIcon = null;
                 }
 
+                ReloadAllPicturesForSession();
                 EventBus.Instance.PostEvent(new FinalizedSessionLoadedEvent());
                 return;
             }
@@ -377,7 +378,8 @@ namespace TorradorSessionMaker {
 
         public static void ReloadAllPicturesForSession() {
             // Rebuilt from the files on every call, so the list always matches the folder
-            // contents.
+            // contents; the textures of the previous list are freed.
+            _sessionSubliminalPictures?.ForEach(picture => UnityEngine.Object.Destroy(picture.texture));
             _sessionSubliminalPictures = new List<Sprite>();
 
             var subList = SessionFileHandler.GetSublimPictures();

@@ -146,7 +146,8 @@ namespace TorradorSessionMaker {
 
         //Events for Refresh
         public void OnEvent(CurrentSessionModel.SessionLoadedEvent e) {
-            // Loading a regular session always closes the wireless view.
+            // Loading a regular session always closes the finalized infos and the wireless view.
+            ShowFinalizedInfos = false;
             ShowSummaryAndFeatures = true;
             ShowWifiTransfer = false;
         }

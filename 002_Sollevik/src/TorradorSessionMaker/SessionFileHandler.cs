@@ -68,6 +68,7 @@ namespace TorradorSessionMaker
             var shortName = Path.GetFileNameWithoutExtension(filePath);
             var short2 = Path.GetFileName(filePath);
             BinaryFormatter binaryDeserializer = new BinaryFormatter();
+            binaryDeserializer.Binder = new SessionManager.SessionFileBinder();
             FileStream sessionStream = File.Open(filePath, FileMode.Open);
             bool sessionHasCore = false;
             try
@@ -134,6 +135,7 @@ namespace TorradorSessionMaker
             }
 
             binaryDeserializer = new BinaryFormatter();
+            binaryDeserializer.Binder = new SessionManager.SessionFileBinder();
             sessionStream = File.Open(sessionCoreFile, FileMode.Open);
             Session_1_1 loadedSessionData = null;
             try
@@ -182,11 +184,12 @@ namespace TorradorSessionMaker
         private static FinalSessionDescription OpenFinalizedSession(string finalDescription)
         {
             BinaryFormatter binaryDeserializer = new BinaryFormatter();
-            FileStream sessionStream = File.Open(finalDescription, FileMode.Open);
-            FinalSessionDescription fileSessionDescription = (FinalSessionDescription)binaryDeserializer.Deserialize(sessionStream);
+            binaryDeserializer.Binder = new SessionManager.SessionFileBinder();
+            FinalSessionDescription fileSessionDescription;
+            using (FileStream sessionStream = File.Open(finalDescription, FileMode.Open))
+                fileSessionDescription = (FinalSessionDescription)binaryDeserializer.Deserialize(sessionStream);
             Debug.Log("finalized file opened successfully");
 
-            sessionStream.Close();
             return fileSessionDescription;
         }
 
