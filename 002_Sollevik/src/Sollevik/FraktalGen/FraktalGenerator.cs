@@ -167,6 +167,9 @@ namespace Sollevik.FraktalGen
 
             if (AutoUpdate_Cooldown <= 0.0f)
             {
+                AutoUpdate_Cooldown = 2.0f;
+                //Update at intervalls only:
+
                 if (ErrorHandling()) return; //check for null refs
 
                 int cur_Iterations = Iterations;
@@ -177,9 +180,6 @@ namespace Sollevik.FraktalGen
 
                 int c_Iteration_Cutoff = Iteration_Cutoff;
                 Iteration_Cutoff = AutoUpdateCutaway;
-
-                AutoUpdate_Cooldown = 2.0f;
-                //Update at intervalls only:
 
                 if (!GenerationNotSafety())
                 {
