@@ -419,7 +419,7 @@ namespace Crosstales.DJ
                   if (Codec == AudioCodec.MP3_NLayer)
                   {
                      if (nLayerReader != null)
-                        return (int)(nLayerReader.Position / (4 * Channels));
+                        return (int)(nLayerReader.Position / (sizeof(float) * Channels));
                   }
                   else if (Codec == AudioCodec.OGG_NVorbis)
                   {
@@ -723,7 +723,7 @@ namespace Crosstales.DJ
             pitch = Pitch;
             // only increment if thread is not running
             if (timer == null || !timer.IsAlive)
-               Crosstales.DJ.Util.Context.TotalPlayTime = Crosstales.DJ.Util.Context.TotalPlayTime + Time.deltaTime * Source.pitch;
+               Context.TotalPlayTime = Context.TotalPlayTime + Time.deltaTime * Source.pitch;
             onAudioPlayTimeUpdate(Record, Elapsed);
          }
       }
@@ -919,21 +919,21 @@ namespace Crosstales.DJ
                      PlayedRecords.Add(Record);
                   }
 
-                  if (!Crosstales.DJ.Util.Context.AllPlayedRecords.Contains(Record))
+                  if (!Context.AllPlayedRecords.Contains(Record))
                   {
-                     Crosstales.DJ.Util.Context.AllPlayedRecords.Add(Record);
+                     Context.AllPlayedRecords.Add(Record);
                   }
                   else
                   {
                      // An equal Record seen before is replaced by the stored instance, so its
                      // decoded sample rate, channels and duration are reused.
-                     Record = Crosstales.DJ.Util.Context.AllPlayedRecords[Crosstales.DJ.Util.Context.AllPlayedRecords.IndexOf(Record)];
+                     Record = Context.AllPlayedRecords[Context.AllPlayedRecords.IndexOf(Record)];
                   }
 
                   Source.timeSamples = 0;
 
                   isPaused = false;
-                  Crosstales.DJ.Util.Context.TotalRecordsPlayed++;
+                  Context.TotalRecordsPlayed++;
 
                   if (Record.Clip == null)
                   {
@@ -948,7 +948,7 @@ namespace Crosstales.DJ
                               Debug.Log("Data CACHED: " + Record.FilePath, this);
                            }
 
-                           Crosstales.DJ.Util.Context.NumberOfCachedData++;
+                           Context.NumberOfCachedData++;
                            // Cache mode does nothing more when the data is already cached; only
                            // the counter is raised.
                            if (!cache)
@@ -961,7 +961,7 @@ namespace Crosstales.DJ
                               Debug.Log("Data NOT cached: " + Record.FilePath, this);
                            }
 
-                           Crosstales.DJ.Util.Context.NumberOfNonCachedData++;
+                           Context.NumberOfNonCachedData++;
                            ctPlay(cache);
                         }
 
@@ -979,7 +979,7 @@ namespace Crosstales.DJ
                               Debug.Log("Data CACHED: " + Record.FilePath, this);
                            }
 
-                           Crosstales.DJ.Util.Context.NumberOfCachedData++;
+                           Context.NumberOfCachedData++;
                            if (!cache)
                               ctPlayWithData(data);
                         }
@@ -990,7 +990,7 @@ namespace Crosstales.DJ
                               Debug.Log("Data NOT cached: " + Record.FilePath, this);
                            }
 
-                           Crosstales.DJ.Util.Context.NumberOfNonCachedData++;
+                           Context.NumberOfNonCachedData++;
                            ctPlay(cache);
                         }
 
@@ -1008,7 +1008,7 @@ namespace Crosstales.DJ
                      {
                         if (Util.Config.DEBUG)
                            Debug.Log("Clip CACHED: " + Record.FilePath, this);
-                        Crosstales.DJ.Util.Context.NumberOfCachedClips++;
+                        Context.NumberOfCachedClips++;
                         if (!cache)
                            unityPlayWithClip(clip);
                      }
@@ -1019,7 +1019,7 @@ namespace Crosstales.DJ
                            Debug.Log("Clip NOT cached: " + Record.FilePath, this);
                         }
 
-                        Crosstales.DJ.Util.Context.NumberOfNonCachedClips++;
+                        Context.NumberOfNonCachedClips++;
                         unityPlay(cache);
                      }
                   }
@@ -1202,7 +1202,7 @@ namespace Crosstales.DJ
                // pitch is copied into a field in Update because AudioSource may be read only on
                // the main thread.
                delta = (float)(cur - last).TotalSeconds * pitch;
-               Crosstales.DJ.Util.Context.TotalPlayTime = Crosstales.DJ.Util.Context.TotalPlayTime + delta;
+               Context.TotalPlayTime = Context.TotalPlayTime + delta;
             }
             last = cur;
 
@@ -1225,9 +1225,9 @@ namespace Crosstales.DJ
 
             using (WebResponse response = request.GetResponse())
             {
-               using (Stream readStream = response.GetResponseStream())
+               using (Stream responseStream = response.GetResponseStream())
                {
-                  if (readStream != null)
+                  if (responseStream != null)
                   {
                      byte[] bufferChunk = new byte[ChunkSize];
 
@@ -1238,7 +1238,7 @@ namespace Crosstales.DJ
                      {
                         int read;
 
-                        if ((read = readStream.Read(bufferChunk, 0, bufferChunk.Length)) > 0)
+                        if ((read = responseStream.Read(bufferChunk, 0, bufferChunk.Length)) > 0)
                         {
                            // After a Stop, the chunk just read is dropped and the loop exits.
                            if (_playback)
@@ -2209,7 +2209,7 @@ namespace Crosstales.DJ
                            // In loop mode, onLoopPositionReached fires on every frame that is
                            // within the last 1024 samples. Unity performs the looping itself, so
                            // there is nothing to rewind here.
-                           if (!(!playback || Source.clip == null || Source.timeSamples <= Source.clip.samples - 1024 || !isLoop))
+                           if (playback && Source.clip != null && Source.timeSamples > Source.clip.samples - 1024 && isLoop)
                               onLoopPositionReached(_record);
                         } while (playback && !stopped && BaseHelper.hasActiveClip(Source));
 
@@ -2294,14 +2294,14 @@ namespace Crosstales.DJ
          // stop the worker and timer threads if they are still running
          if (worker?.IsAlive == true)
          {
-            if (Crosstales.Common.Util.BaseConstants.DEV_DEBUG)
+            if (BaseConstants.DEV_DEBUG)
                Debug.Log("Killing worker", this);
 
             worker.Abort();
          }
          if (timer?.IsAlive == true)
          {
-            if (Crosstales.Common.Util.BaseConstants.DEV_DEBUG)
+            if (BaseConstants.DEV_DEBUG)
                Debug.Log("Killing timer", this);
 
             timer.Abort();
@@ -2315,52 +2315,52 @@ namespace Crosstales.DJ
       {
          StringBuilder result = new StringBuilder();
          result.Append(GetType().Name);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_START);
+         result.Append(BaseConstants.TEXT_TOSTRING_START);
          result.Append(nameof(Record));
          result.Append("='");
          result.Append(Record);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(PlayOnStart));
          result.Append("='");
          result.Append(PlayOnStart);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(Delay));
          result.Append("='");
          result.Append(Delay);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(HandleFocus));
          result.Append("='");
          result.Append(HandleFocus);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(Caching));
          result.Append("='");
          result.Append(Caching);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(ChunkSize));
          result.Append("='");
          result.Append(ChunkSize);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(CacheStreamSize));
          result.Append("='");
          result.Append(CacheStreamSize);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(CaptureDataStream));
          result.Append("='");
          result.Append(CaptureDataStream);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(ForceInternalMP3Codec));
          result.Append("='");
          result.Append(ForceInternalMP3Codec);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(ForceInternalOGGCodec));
          result.Append("='");
          result.Append(ForceInternalOGGCodec);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER);
          result.Append(nameof(InternalCodecsReadPCM));
          result.Append("='");
          result.Append(InternalCodecsReadPCM);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_DELIMITER_END);
-         result.Append(Crosstales.Common.Util.BaseConstants.TEXT_TOSTRING_END);
+         result.Append(BaseConstants.TEXT_TOSTRING_DELIMITER_END);
+         result.Append(BaseConstants.TEXT_TOSTRING_END);
          result.Append("}");
 
          return result.ToString();

@@ -371,11 +371,11 @@ namespace Crosstales.DJ.Provider
 
                                     if (line.CTContains("title"))
                                     {
-                                        string[] title = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
+                                        string[] titleSplit = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
 
-                                        if (title.Length > 1)
+                                        if (titleSplit.Length > 1)
                                         {
-                                            e.Title = title[1];
+                                            e.Title = titleSplit[1];
                                             if (i + 1 < lines.Count)
                                             {
                                                 i++;
@@ -383,11 +383,11 @@ namespace Crosstales.DJ.Provider
 
                                                 if (line.CTContains("length"))
                                                 {
-                                                    string[] length = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
+                                                    string[] lengthSplit = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
 
-                                                    if (length.Length > 1)
+                                                    if (lengthSplit.Length > 1)
                                                     {
-                                                        int.TryParse(length[1], out e.Length);
+                                                        int.TryParse(lengthSplit[1], out e.Length);
                                                         i++;
                                                     }
                                                 }
@@ -396,11 +396,11 @@ namespace Crosstales.DJ.Provider
                                     }
                                     else if (line.CTContains("length"))
                                     {
-                                        string[] length = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
+                                        string[] lengthSplit = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
 
-                                        if (length.Length > 1)
+                                        if (lengthSplit.Length > 1)
                                         {
-                                            int.TryParse(length[1], out e.Length);
+                                            int.TryParse(lengthSplit[1], out e.Length);
 
                                             if (i + 1 < lines.Count)
                                             {
@@ -409,10 +409,10 @@ namespace Crosstales.DJ.Provider
 
                                                 if (line.CTContains("title"))
                                                 {
-                                                    string[] title = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
-                                                    if (title.Length > 1)
+                                                    string[] titleSplit = line.Split(splitCharEquals, StringSplitOptions.RemoveEmptyEntries);
+                                                    if (titleSplit.Length > 1)
                                                     {
-                                                        e.Title = title[1];
+                                                        e.Title = titleSplit[1];
                                                         i++;
                                                     }
                                                 }
