@@ -64,9 +64,9 @@ namespace Sollevik.DreamStarGen
             output.Clear();
 
             // Create dynamic arrays
-            List<Vector3> vertices2 = new List<Vector3>();
+            List<Vector3> vertices = new List<Vector3>();
             List<Vector2> uv = new List<Vector2>();
-            List<int> triangles2 = new List<int>();
+            List<int> triangles = new List<int>();
 
 
             /// PASS 1
@@ -97,8 +97,8 @@ namespace Sollevik.DreamStarGen
                 {
                     dir2 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * (points[points.Length - 2] - points[points.Length - 1]);
                     mid = -(dir1 + dir2).normalized;
-                    vertices2.Add(A + mid * Width);
-                    vertices2.Add(A - mid * Width);
+                    vertices.Add(A + mid * Width);
+                    vertices.Add(A - mid * Width);
                 }
                 else if(points.Length > 2)
                 {
@@ -111,16 +111,16 @@ namespace Sollevik.DreamStarGen
                     // The open start is cut square to the first segment, with a half-width equal
                     // to the width vector's projection, at most Width.
                     Vector3 projectedVector = Vector3.Dot(unitVector, widthVector) * unitVector;
-                    vertices2.Add(A - projectedVector);
-                    vertices2.Add(A + projectedVector);
+                    vertices.Add(A - projectedVector);
+                    vertices.Add(A + projectedVector);
                 }
                 else
                 {
                     // Two points: the pairs stand square to the one segment; the end pair below
                     // takes this mid too.
                     mid = -dir1.normalized;
-                    vertices2.Add(A + mid * Width);
-                    vertices2.Add(A - mid * Width);
+                    vertices.Add(A + mid * Width);
+                    vertices.Add(A - mid * Width);
                 }
             }
 
@@ -133,7 +133,7 @@ namespace Sollevik.DreamStarGen
                 B = points[i];
 
 
-                Vector3 midpoint = B - A; 
+                Vector3 segment = B - A; 
 
                 if (i < points.Length - 1)
                     dir2 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * (points[i + 1] - B);
@@ -141,14 +141,14 @@ namespace Sollevik.DreamStarGen
                     dir2 = new Vector3();
 
 
-                dir1 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * (midpoint);
+                dir1 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * (segment);
                 // The sum of unnormalized perpendiculars bisects the corner, weighted toward the
                 // longer segment.
                 mid = (dir1 + dir2).normalized;
 
                 // add the new vertices and UVs
-                vertices2.Add(B + mid * Width);
-                vertices2.Add(B - mid * Width);
+                vertices.Add(B + mid * Width);
+                vertices.Add(B - mid * Width);
 
 
                 // U alternates between 0 and 1 by point parity, so each segment spans the full
@@ -170,12 +170,12 @@ namespace Sollevik.DreamStarGen
                 
 
                 // and finally: triangles!
-                triangles2.Add(vertexcounter + vertexcounter - 1);
-                triangles2.Add(vertexcounter + vertexcounter - 2);
-                triangles2.Add(vertexcounter + vertexcounter);
-                triangles2.Add(vertexcounter + vertexcounter);
-                triangles2.Add(vertexcounter + vertexcounter + 1);
-                triangles2.Add(vertexcounter + vertexcounter - 1);
+                triangles.Add(vertexcounter + vertexcounter - 1);
+                triangles.Add(vertexcounter + vertexcounter - 2);
+                triangles.Add(vertexcounter + vertexcounter);
+                triangles.Add(vertexcounter + vertexcounter);
+                triangles.Add(vertexcounter + vertexcounter + 1);
+                triangles.Add(vertexcounter + vertexcounter - 1);
 
 
             }
@@ -186,9 +186,9 @@ namespace Sollevik.DreamStarGen
                 A = points[points.Length - 2];
                 B = points[points.Length - 1];
 
-                Vector3 midpoint = (B - A);
+                Vector3 segment = (B - A);
 
-                dir1 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * midpoint;
+                dir1 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * segment;
 
                 if(closed)
                 {
@@ -196,8 +196,8 @@ namespace Sollevik.DreamStarGen
                     // and the seam closes.
                     dir2 = Quaternion.AngleAxis(90, new Vector3(0, 0, 1)) * (points[1] - points[0]);
                     mid = (dir1 + dir2).normalized;
-                    vertices2.Add(B + mid * Width);
-                    vertices2.Add(B - mid * Width);
+                    vertices.Add(B + mid * Width);
+                    vertices.Add(B - mid * Width);
                 }
                 else if (points.Length > 2)
                 {
@@ -209,13 +209,13 @@ namespace Sollevik.DreamStarGen
                     Vector3 widthVector = mid * Width;
                     // The open end is cut square to the last segment, the same way as the start.
                     Vector3 projectedVector = Vector3.Dot(unitVector, widthVector) * unitVector;
-                    vertices2.Add(B + projectedVector);
-                    vertices2.Add(B - projectedVector);
+                    vertices.Add(B + projectedVector);
+                    vertices.Add(B - projectedVector);
                 }
                 else
                 {
-                    vertices2.Add(B + mid * Width);
-                    vertices2.Add(B - mid * Width);
+                    vertices.Add(B + mid * Width);
+                    vertices.Add(B - mid * Width);
                 }
                
 
@@ -233,17 +233,17 @@ namespace Sollevik.DreamStarGen
 
                 vertexcounter = points.Length - 1;
 
-                triangles2.Add(vertexcounter + vertexcounter - 1);
-                triangles2.Add(vertexcounter + vertexcounter - 2);
-                triangles2.Add(vertexcounter + vertexcounter);
-                triangles2.Add(vertexcounter + vertexcounter);
-                triangles2.Add(vertexcounter + vertexcounter + 1);
-                triangles2.Add(vertexcounter + vertexcounter - 1);
+                triangles.Add(vertexcounter + vertexcounter - 1);
+                triangles.Add(vertexcounter + vertexcounter - 2);
+                triangles.Add(vertexcounter + vertexcounter);
+                triangles.Add(vertexcounter + vertexcounter);
+                triangles.Add(vertexcounter + vertexcounter + 1);
+                triangles.Add(vertexcounter + vertexcounter - 1);
             }
 
-            output.SetVertices(vertices2);
+            output.SetVertices(vertices);
             output.SetUVs(0, uv);
-            output.SetTriangles(triangles2, 0);
+            output.SetTriangles(triangles, 0);
 
             output.RecalculateNormals();
         }

@@ -60,11 +60,9 @@ namespace Sollevik.FraktalGen
             if (GetComponent<LargeMeshCombiner>())
             {
                 var meshData = new CombineInstance[FractalObject.Count];
-                int fractalCount = 0;
                 for (int i = 0; i < meshData.Length; i++)
                 {
                     meshData[i] = FractalObject[i].GetCombineInstance();
-                    fractalCount++;
                 }
                 GetComponent<LargeMeshCombiner>().CombineMesh(meshData, !HasCollision);
                 meshData = new CombineInstance[0];
@@ -457,8 +455,7 @@ namespace Sollevik.FraktalGen
                     // generator's rotation here instead.
                     Vector3 posit = transform.rotation * localpos;
                     Quaternion rotate = transform.rotation * localrot;
-                    Vector3 scale_new = localscale;
-                    FractalObject.Add(new MeshInstance(mesh_new, posit, rotate, scale_new));
+                    FractalObject.Add(new MeshInstance(mesh_new, posit, rotate, localscale));
                     piecestogrow--;
                 }
 

@@ -102,12 +102,10 @@ namespace Sollevik.OrnamentGenerator
         {
             CombineInstance[] combineArray = new CombineInstance[PatternObjects.Count];
 
-            int pp = 0;
             for (int p = 0; p < combineArray.Length; p++)
             {
                 combineArray[p] = new CombineInstance();
                 combineArray[p] = PatternObjects[p].GetCombineInstance();
-                pp++;
             }
 
             // The second argument is the inverse of HasCollision.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Sollevik.OrnamentGenerator;
-using Sollevik.FraktalGen;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -323,10 +322,7 @@ namespace Sollevik.OrnamentGenerator
 
                 for (int i = 0; i < PiecesEachUpdate; i++)
                 {
-                    MeshInstance MInst;
-                    MInst = ornament._GetSingleMeshInstance(StartIndex, StartIndex == 0);
-
-                    instList[i] = MInst.GetCombineInstance();
+                    instList[i] = ornament._GetSingleMeshInstance(StartIndex, StartIndex == 0).GetCombineInstance();
                     StartIndex++;
                 }
 

@@ -4,7 +4,6 @@ using Unity.Burst;
 using UnityEngine;
 using Unity.Mathematics;
 using Unity.Collections.LowLevel.Unsafe;
-using Using = System;
 using System.Runtime.CompilerServices;
 
 

@@ -116,9 +116,7 @@ namespace Sollevik.FraktalGen.Native
             for (int i = 0; i < childs; i++)
             {
                 Transform childTransform = FraktalPattern.transform.GetChild(i);
-                Matrix4x4 childDataTRS = Matrix4x4.TRS(childTransform.localPosition, childTransform.localRotation,childTransform.localScale);
-
-                calculator.fraktalChildren[i + 1] = childDataTRS;
+                calculator.fraktalChildren[i + 1] = Matrix4x4.TRS(childTransform.localPosition, childTransform.localRotation,childTransform.localScale);
             }
 
             calculator.iterationborder[0] = numberOfPieces;

@@ -5,7 +5,6 @@ using UnityEngine;
 using Unity.Mathematics;
 using System.Collections.Generic;
 using Unity.Collections.LowLevel.Unsafe;
-using Using = System;
 using System.Runtime.CompilerServices;
 
 

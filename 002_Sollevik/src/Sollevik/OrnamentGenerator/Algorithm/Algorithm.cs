@@ -396,7 +396,7 @@ namespace Sollevik.OrnamentGenerator.Algorithm
             // The row is centred on x: with row 4 and Space_X 1 the positions run from -1.5 to
             // 1.5.
             trans.Position.x = (x * Space_X) - ((row - 1) * Space_X / 2);
-            trans.Position.z = (y * Space_Y) - ((row + 1) * Space_Y / 2); ;
+            trans.Position.z = (y * Space_Y) - ((row + 1) * Space_Y / 2);
             if (x % ShiftModulo.x == 0)
             {
                 trans.Position.z += Shift.x;

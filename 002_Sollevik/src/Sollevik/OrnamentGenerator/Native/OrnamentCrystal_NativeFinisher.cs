@@ -98,8 +98,7 @@ namespace Sollevik.OrnamentGenerator.Native
             int meshShapeLoop = mesh_verticeArray.Length;
             for (int i = 0; i < meshShapeLoop; i++)
             {
-                Vector3 ptr = m.MultiplyPoint3x4(mesh_verticeArray[i]);
-                verticeArray[index * meshShapeLoop + i] = ptr;
+                verticeArray[index * meshShapeLoop + i] = m.MultiplyPoint3x4(mesh_verticeArray[i]);
 
                 uvArray[index * meshShapeLoop + i] = mesh_uvArray[i];
 

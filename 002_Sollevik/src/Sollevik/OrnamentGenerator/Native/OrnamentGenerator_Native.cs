@@ -162,8 +162,8 @@ namespace Sollevik.OrnamentGenerator.Native
 
             // Scales must be written before the algorithms run, since they read and add to the
             // same arrays; completing here forces that order.
-            JobHandle use = job.Schedule(MeshCount, SystemInfo.processorCount);
-            use.Complete();
+            JobHandle scaleHandle = job.Schedule(MeshCount, SystemInfo.processorCount);
+            scaleHandle.Complete();
 
             job.CleanUp();
 
@@ -217,23 +217,23 @@ namespace Sollevik.OrnamentGenerator.Native
         protected void calculatePointData()
         {
             int Realcount = MeshCount;
-            foreach (var use in Algorithms)
+            foreach (var algorithm in Algorithms)
             {
 
                 if (!ClampRange)
                 {
-                    use.LaunchAlgorithm((0.01f * IterStep), ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
+                    algorithm.LaunchAlgorithm((0.01f * IterStep), ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
                 }
                 else
                 {                 
                     // MeshCount of zero makes this step infinite; the jobs then get no indices to
                     // run.
-                    use.LaunchAlgorithm((1f / Realcount) * IterStep, ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
+                    algorithm.LaunchAlgorithm((1f / Realcount) * IterStep, ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
                 }
 
                 // Forced completion blocks until the job ends, keeping the editor path
                 // synchronous.
-                use.AttemptCompletion(true);
+                algorithm.AttemptCompletion(true);
             }
         }
 
@@ -273,20 +273,20 @@ namespace Sollevik.OrnamentGenerator.Native
             job.CleanUp();
 
             int RealCount = MeshCount;
-            foreach (var use in Algorithms)
+            foreach (var algorithm in Algorithms)
             {
                 if (!ClampRange)
                 {
-                    use.LaunchAlgorithm((0.01f * IterStep), ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
+                    algorithm.LaunchAlgorithm((0.01f * IterStep), ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
                 }
                 else
                 {       
-                    use.LaunchAlgorithm((1f / RealCount) * IterStep, ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
+                    algorithm.LaunchAlgorithm((1f / RealCount) * IterStep, ref finisher.positionData, ref finisher.rotationData, ref finisher.scaleData, this);
                 }
 
                 // Forced: the algorithm job is completed before the coroutine yields, so no
                 // algorithm job runs when CleanMemory frees the shared arrays.
-                while (!use.AttemptCompletion(true))
+                while (!algorithm.AttemptCompletion(true))
                 {
                     yield return null;
                 }

@@ -128,15 +128,15 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
                 iter = Index * g.IterStep;
             }
 
-            Vector3 use = default;
+            Vector3 value = default;
 
             // Angle is iter*Step radians on the XZ plane, and height grows linearly with iter, so
             // a nonzero Ascension makes a helix.
-            use.x = Mathf.Sin(iter * d.Step) * d.Radius;
-            use.z = Mathf.Cos(iter * d.Step) * d.Radius;
-            use.y = d.Ascension * iter;
+            value.x = Mathf.Sin(iter * d.Step) * d.Radius;
+            value.z = Mathf.Cos(iter * d.Step) * d.Radius;
+            value.y = d.Ascension * iter;
 
-            positionData[Index] += use;
+            positionData[Index] += value;
         }
 
         public void CleanUp()

@@ -135,28 +135,28 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
 
         public void Initialize(OrnamentGenerator_Native generator)
         {
-            NativeMagicStar_Data use = data[0];            
-            use.Alternator = 1;
+            NativeMagicStar_Data localdata = data[0];            
+            localdata.Alternator = 1;
 
             // Iteration is zero here, so the starting point is always at Radius on +X with height
             // Ascension.
-            float iter = (use.Iteration * use.StarStep) * use.Anti_Volatile;
+            float iter = (localdata.Iteration * localdata.StarStep) * localdata.Anti_Volatile;
 
             float distance = 0;
 
-            float result = Mathf.Cos(iter * (use.MagicValue_B * 0.1f) / (use.MagicValue_A / 1000));
+            float result = Mathf.Cos(iter * (localdata.MagicValue_B * 0.1f) / (localdata.MagicValue_A / 1000));
 
             float distance2 = 1 * result;
 
-            distance = use.Radius * distance2;
+            distance = localdata.Radius * distance2;
 
-            use.currentPosition.x = distance * Mathf.Cos(iter);
-            use.currentPosition.z = distance * Mathf.Sin(iter);
-            use.currentPosition.y = use.Ascension * result;
-            use.oldPosition = use.currentPosition;
-            use.count = use.MeshLineDensity;
+            localdata.currentPosition.x = distance * Mathf.Cos(iter);
+            localdata.currentPosition.z = distance * Mathf.Sin(iter);
+            localdata.currentPosition.y = localdata.Ascension * result;
+            localdata.oldPosition = localdata.currentPosition;
+            localdata.count = localdata.MeshLineDensity;
 
-            data[0] = use;
+            data[0] = localdata;
 
             gdata[0] = new NativeGenerator_Data(generator);
 
@@ -164,57 +164,57 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
 
         public void Execute()
         {
-            var use = data[0];
+            var localdata = data[0];
             
             for (int i = 0; i < positionData.Length; i++)
             {
                 // Every MeshLineDensity pieces a new star vertex is computed, and the step up to
                 // the next pieces is refreshed.
-                if (use.count >= use.MeshLineDensity)
+                if (localdata.count >= localdata.MeshLineDensity)
                 {
                     // Step is in degrees; e.g. Step 5 moves the angle by about 0.087 rad per
                     // vertex.
-                    use.Iteration += use.Step * Mathf.Deg2Rad;
-                    float iter = (use.Iteration * use.StarStep) * use.Anti_Volatile;
+                    localdata.Iteration += localdata.Step * Mathf.Deg2Rad;
+                    float iter = (localdata.Iteration * localdata.StarStep) * localdata.Anti_Volatile;
 
                     float distance = 0;
 
-                    float result = Mathf.Cos(iter * (use.MagicValue_B * 0.1f) / (use.MagicValue_A / 1000));
+                    float result = Mathf.Cos(iter * (localdata.MagicValue_B * 0.1f) / (localdata.MagicValue_A / 1000));
 
                     float distance2 = 1 * result;
 
-                    distance = use.Radius * distance2;
+                    distance = localdata.Radius * distance2;
 
-                    use.currentPosition.x = distance * Mathf.Cos(iter);
-                    use.currentPosition.z = distance * Mathf.Sin(iter);
-                    use.currentPosition.y = use.Ascension * result;
+                    localdata.currentPosition.x = distance * Mathf.Cos(iter);
+                    localdata.currentPosition.z = distance * Mathf.Sin(iter);
+                    localdata.currentPosition.y = localdata.Ascension * result;
 
-                    use.step = use.currentPosition - use.oldPosition;
-                    use.count = 0;
+                    localdata.step = localdata.currentPosition - localdata.oldPosition;
+                    localdata.count = 0;
                 }
 
 
-                Vector3 use2 = use.oldPosition;
+                Vector3 position = localdata.oldPosition;
                 // Pieces are spread evenly along the segment; e.g. density 10 places each one a
                 // tenth of step further on.
-                use.oldPosition += use.step / use.MeshLineDensity;
+                localdata.oldPosition += localdata.step / localdata.MeshLineDensity;
 
-                Vector3 use3 = default;
+                Vector3 rotation = default;
 
-                use3.y = Quaternion.FromToRotation(Vector3.forward, use.step).eulerAngles.y + use.RotationAlternator.y * use.Alternator;
+                rotation.y = Quaternion.FromToRotation(Vector3.forward, localdata.step).eulerAngles.y + localdata.RotationAlternator.y * localdata.Alternator;
 
-                use3.x += use.Alternator * use.RotationAlternator.x;
-                use3.z += use.Alternator * use.RotationAlternator.z;
+                rotation.x += localdata.Alternator * localdata.RotationAlternator.x;
+                rotation.z += localdata.Alternator * localdata.RotationAlternator.z;
 
-                use.count++;
-                use2.y += use.AscensionAlternator * use.Alternator;
+                localdata.count++;
+                position.y += localdata.AscensionAlternator * localdata.Alternator;
 
                 // Alternator flips between +1 and -1 on every piece, producing the zigzag in
                 // rotation and height.
-                use.Alternator *= -1;
+                localdata.Alternator *= -1;
 
-                positionData[i] += use2;
-                rotationData[i] += use3;
+                positionData[i] += position;
+                rotationData[i] += rotation;
             }
         }
 
