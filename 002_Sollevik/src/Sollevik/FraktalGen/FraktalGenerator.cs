@@ -156,7 +156,7 @@ namespace Sollevik.FraktalGen
         }
         /// <summary>
         /// Runs from gizmo drawing in the editor. Each call lowers a static cooldown by 1, so a
-        /// rebuild happens only every third call. The cooldown is shared by all generators.
+        /// rebuild happens only every second call. The cooldown is shared by all generators.
         /// </summary>
         public void DoAutoUpdate()
         {

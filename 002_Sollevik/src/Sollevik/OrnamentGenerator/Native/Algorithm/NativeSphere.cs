@@ -29,7 +29,7 @@ namespace Sollevik.OrnamentGenerator.Native.Algorithm
     }
 
     /// <summary>
-    /// Parameters are gathered here, but NativeSphere_Job, which uses them, is not in these files.
+    /// Parameters are gathered here for NativeSphere_Job, which is in NativeMagicMesh.cs.
     /// </summary>
     public class NativeSphere : NativeAlgorithm
     {
