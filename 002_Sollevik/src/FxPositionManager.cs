@@ -28,7 +28,7 @@ public class FxPositionManager : MonoBehaviour {
 
 		UnityEngine.GameObject rotationRootObject = null;
 		TorradorSceneManager manager = TorradorSceneManager.GetInstance();
-		if((bool) manager) {
+		if(manager) {
 			rotationRootObject = manager.GetPlayer();
 		} else {
 			rotationRootObject = Camera.main.gameObject;

@@ -141,8 +141,6 @@ public class ImportOptionsManager : MonoBehaviour
     {
         var result = new ImportOption();
 
-        String importFolder = GetDesiredImportFolder();
-
         result.Description = "You can use \"iTunes File Sharing\" to move session files (.torrador files) onto your device. " +
             "If you have already done so, proceed to the local import screen.";
         result.ButtonText = "Local Import";

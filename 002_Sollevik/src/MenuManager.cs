@@ -72,7 +72,7 @@ public class MenuManager : MonoBehaviour
 
         if (GetComponent<CardboardMagnetSensor>() != null)
         {
-            CardboardMagnetSensor.OnCardboardTrigger += new CardboardMagnetSensor.CardboardTrigger(OnCardBoardTrigger);
+            CardboardMagnetSensor.OnCardboardTrigger += OnCardBoardTrigger;
         }
 
         int defaultLock = 0;

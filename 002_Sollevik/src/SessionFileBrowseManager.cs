@@ -106,7 +106,7 @@ public class SessionFileBrowseManager : MonoBehaviour
             StopCoroutine(listFilesCoroutine);
         }
 
-        var ImportableFiles = GetFilesRecursively(dir, "*.torrador");
+        var torradorFiles = GetFilesRecursively(dir, "*.torrador");
 
         var sessionLibraryPath = Application.persistentDataPath + "/.v1Sessions";
 
@@ -115,10 +115,10 @@ public class SessionFileBrowseManager : MonoBehaviour
             sessionLibraryFiles = Directory.GetFiles(sessionLibraryPath, "*.mmmcore");
 
         _importableFiles = new List<ImportableFile>();
-        foreach (var file in ImportableFiles)
+        foreach (var file in torradorFiles)
         {
-            string f = file as string;
-            var filename = Path.GetFileNameWithoutExtension(f);
+            string filePath = file as string;
+            var filename = Path.GetFileNameWithoutExtension(filePath);
             var exists = false;
             if (sessionLibraryFiles != null)
             {
@@ -133,7 +133,7 @@ public class SessionFileBrowseManager : MonoBehaviour
             }
 
             ImportableFile imf = new ImportableFile();
-            imf.path = f;
+            imf.path = filePath;
             imf.name = filename;
             imf.existsInLibrary = exists;
             _importableFiles.Add(imf);
@@ -162,9 +162,9 @@ public class SessionFileBrowseManager : MonoBehaviour
         Debug.Log("Open clicked: " + s);
     }
 
-    private void UpdateStatus(string p0)
+    private void UpdateStatus(string status)
     {
-        OpenResultStatus.text = "Status: " + p0;
+        OpenResultStatus.text = "Status: " + status;
     }
 
     private void SetDownloadsDirectory()

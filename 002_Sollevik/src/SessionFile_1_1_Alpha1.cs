@@ -63,13 +63,13 @@ public class Session_1_1_Alpha1
         session.ContainsIconPng = ContainsIconPng;
         session.IconData = IconData;
 
-        SessionAddendumV1 session11 = new SessionAddendumV1();
+        SessionAddendumV1 addendum = new SessionAddendumV1();
 
-        session11.textscriptLength = textscriptLength;
-        session11.Audiolength = audiolength;
+        addendum.textscriptLength = textscriptLength;
+        addendum.Audiolength = audiolength;
 
 
-        return new Session_1_1(session, session11);
+        return new Session_1_1(session, addendum);
     }
 }
 
@@ -83,11 +83,9 @@ internal class typeconvertor : SerializationBinder
     public override Type BindToType(string assemblyName, string typeName)
     {
 
-        Type typeToDeserialize = null;
-
         if (typeName.Equals("Session"))
         {
-            typeToDeserialize = typeof(Session_1_1_Alpha1);return typeToDeserialize;
+            return typeof(Session_1_1_Alpha1);
         }
 
         Debug.Log("typeName : ");

@@ -76,11 +76,10 @@ public class SessionInfoPresenter : MonoBehaviour
         var sessionPath = session.filename;
         var sessionLibraryPath = Application.persistentDataPath + "/.v1Sessions";
 
-        var sessionFile = sessionPath;
-        var sessionFolder = sessionLibraryPath + "/" + Path.GetFileNameWithoutExtension(sessionFile) + "/";
+        var sessionFolder = sessionLibraryPath + "/" + Path.GetFileNameWithoutExtension(sessionPath) + "/";
         var bf = new BinaryFormatter();
         bf.Binder = new SessionManager.SessionFileBinder();
-        FileStream file = File.Open(sessionFile, FileMode.Open); //sessionToUse is absolute path
+        FileStream file = File.Open(sessionPath, FileMode.Open); //sessionPath is absolute path
 
         Session s = (Session)bf.Deserialize(file);
         file.Close();

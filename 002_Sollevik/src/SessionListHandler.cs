@@ -93,13 +93,11 @@ public class SessionListHandler : MonoBehaviour
                 
                 if (".mmmcore".Equals(ext))
                 {
-                    var sessionToUse = file;
                     Session_1_1 session = null;
 
                     BinaryFormatter bf = new BinaryFormatter();
                     bf.Binder = new SessionManager.SessionFileBinder();
-                    FileStream filestream = File.Open(sessionToUse, FileMode.Open); //sessionToUse is absolute path
-                    session = null;
+                    FileStream filestream = File.Open(file, FileMode.Open); //file is absolute path
 
                     bool useOldSessionJson = false;
                     try
@@ -109,12 +107,11 @@ public class SessionListHandler : MonoBehaviour
                             SessionAddendumV1 session_addendum_v1 = (SessionAddendumV1)bf.Deserialize(filestream);
                             session = new Session_1_1(sessionCore, session_addendum_v1);
                         } else {
-                            SessionAddendumV1 sessionAddendum = null;
-                            session = new Session_1_1(sessionCore, sessionAddendum);
+                            session = new Session_1_1(sessionCore, null);
                         }
 
                     }
-                    catch (Exception deserializeError)
+                    catch (Exception)
                     {
                         useOldSessionJson = true;
                     }

@@ -85,8 +85,8 @@ public class SessionManager : MonoBehaviour {
     {
         // The instance is created only to read its settings and length; MindSyncManager takes its
         // configuration from it.
-        MindMassage messagePrefab = Instantiate(mindMassagePrefab).GetComponent<MindMassage>();
-        MindSyncManager.InitFromMindMassage(messagePrefab);
+        MindMassage mindMassage = Instantiate(mindMassagePrefab).GetComponent<MindMassage>();
+        MindSyncManager.InitFromMindMassage(mindMassage);
 
         OverrideForHardCodedSession = true;
         SessionIsLooping = false;
@@ -100,7 +100,7 @@ public class SessionManager : MonoBehaviour {
         HypnoScript = null;
 
         //get length (note this doesn't work if you don't set remote in MindMassage prefab!
-        sessionLength = messagePrefab.GetLength();
+        sessionLength = mindMassage.GetLength();
         SetTimerFromSessionLength();
 
 
@@ -119,15 +119,13 @@ public class SessionManager : MonoBehaviour {
         // Session assets live in a folder named after the session file without its extension, e.g.
         // "calm.ses" maps to ".v1Sessions/calm/".
         string targetFolderForAssets = Application.persistentDataPath + "/.v1Sessions";
-        string sessionFilePath = sessionFile;
-
-        string sessionAssetPath = targetFolderForAssets + "/" + Path.GetFileNameWithoutExtension(sessionFilePath) + "/";
+        string sessionAssetPath = targetFolderForAssets + "/" + Path.GetFileNameWithoutExtension(sessionFile) + "/";
 
         var binaryFormatter = new BinaryFormatter();
         // The binder limits which types the file may instantiate; any other type makes Deserialize
         // throw and is caught below.
         binaryFormatter.Binder = new SessionFileBinder();
-        FileStream sessionFileStream = File.Open(sessionFilePath, FileMode.Open);
+        FileStream sessionFileStream = File.Open(sessionFile, FileMode.Open);
 
         Session_1_1 sessionData = null;
         try
@@ -461,14 +459,9 @@ public class SessionManager : MonoBehaviour {
 
             session.formatVersion = 1;
 
-            string targetFolderForAssets = Application.persistentDataPath + "/.v1Sessions";
-            string sessionFilePath = sessionFile;
-
-            string sessionAssetPath = targetFolderForAssets + "/" + Path.GetFileNameWithoutExtension(sessionFilePath) + "/";
-
             var binaryFormatter = new BinaryFormatter();
             // Truncate empties the existing file; it must already exist or Open throws.
-            var sessionFileStream = File.Open(sessionFilePath, FileMode.Truncate);
+            var sessionFileStream = File.Open(sessionFile, FileMode.Truncate);
 
             //WRITE EVERYTHING BACK (1_1 now supports copying session length)
             binaryFormatter.Serialize(sessionFileStream, session.getSessionCore()); //the first write in MIGHT have been Session_1_1, but now an in-memory conversion happens (1_1_alpha1 -> original Session -> Session_1_1) So this is ALWAYS the core session

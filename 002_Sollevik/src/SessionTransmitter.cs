@@ -136,11 +136,9 @@ public class SessionTransmitter : MonoBehaviour
         while (currentState == SessionTransmissionController.WifiTransferState.LOOKING_FOR_SERVER)
         {
             float broadCastTimer = 0;
-            IPEndPoint broadcastIPPoint = new IPEndPoint(IPAddress.Any, 0);
             foreach (IPAddress broadcast in IPAddressUtility.GetBroadcastAdresses())
             {
-                broadcastIPPoint.Address = broadcast;
-                udpClient.Send(requestData, requestData.Length, new IPEndPoint(broadcastIPPoint.Address,8888));
+                udpClient.Send(requestData, requestData.Length, new IPEndPoint(broadcast,8888));
             }
             
             // Expiry runs before this round's replies are read. A server that answered the
@@ -304,7 +302,7 @@ public class SessionTransmitter : MonoBehaviour
         
         listenServer = new UdpClient(8888);
 
-        byte[] responseData = Encoding.UTF32.GetBytes(SystemInfo.deviceName);;
+        byte[] responseData = Encoding.UTF32.GetBytes(SystemInfo.deviceName);
 
         while (currentState == SessionTransmissionController.WifiTransferState.WAITING_FOR_CONNECTIONS)
         {

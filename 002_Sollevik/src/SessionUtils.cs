@@ -50,18 +50,15 @@ public class SessionUtils
     public static float MeasureTextScript(string ScriptingInput)
     {
         //compressed V1: measure script datastructure into a list of scriptLines
-        string HypnoScript = ScriptingInput;
-
         //quick sanity check
-        if (String.IsNullOrEmpty(HypnoScript))
+        if (String.IsNullOrEmpty(ScriptingInput))
         {
             // -1 signals an empty or malformed script to callers.
             return -1;
         }
 
         //NOTE: Environment.NewLine fails here if script was generated on a different platform.
-        string[] HypnoScriptParsed = Regex.Split(HypnoScript, "\r\n|\r|\n");
-        List<ScriptLineAlt> scriptLines = new List<ScriptLineAlt>();
+        string[] HypnoScriptParsed = Regex.Split(ScriptingInput, "\r\n|\r|\n");
         double SecondsTimePreceding = 0;
         double SecondsTimeUsed = 0;
         for (int i = 0; i < HypnoScriptParsed.Length; i++)
@@ -81,7 +78,7 @@ public class SessionUtils
                 // AllowDecimalPoint without AllowLeadingSign rejects negative numbers.
                 bool resultTrigger = double.TryParse(brokenLine[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out SecondsTimePreceding);
                 bool resultLength = double.TryParse(brokenLine[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out SecondsTimeUsed);
-                string scriptTest = brokenLine[2].TrimStart();
+                string scriptText = brokenLine[2].TrimStart();
 
                 if (resultTrigger == false)
                 {
@@ -98,7 +95,7 @@ public class SessionUtils
                 {
                     return -1;
                 }
-                if (String.IsNullOrEmpty(scriptTest))
+                if (String.IsNullOrEmpty(scriptText))
                 {
                     return -1;
                 }

@@ -5,7 +5,7 @@ public class SimpleTextureRotator : MonoBehaviour
 
     public float speedMultiplier = 1f;
     public Vector2 rotation;
-    private Vector2 temp;
+    private Vector2 offset;
     public Vector2 tiling;
 
     // Use this for initialization
@@ -18,20 +18,20 @@ public class SimpleTextureRotator : MonoBehaviour
 	// Update is called once per frame
 	void Update () {
 
-        temp = GetComponent<Renderer>().material.mainTextureOffset;
-        Vector2 tempRot = rotation * Time.deltaTime * speedMultiplier;
+        offset = GetComponent<Renderer>().material.mainTextureOffset;
+        Vector2 scrollStep = rotation * Time.deltaTime * speedMultiplier;
         // Scrolling is multiplied by tiling so the visible speed stays the same at any tiling.
-        tempRot.Scale(tiling);
-        temp += tempRot;
+        scrollStep.Scale(tiling);
+        offset += scrollStep;
 
         // Wrapping keeps the offset between -1 and 1; textures repeat, so the image looks
         // unchanged.
-        if (temp.x > 1) { temp.x -= 1; }
-        if (temp.x < -1) { temp.x += 1; }
-        if (temp.y > 1) { temp.y -= 1; }
-        if (temp.y < -1) { temp.y += 1; }
+        if (offset.x > 1) { offset.x -= 1; }
+        if (offset.x < -1) { offset.x += 1; }
+        if (offset.y > 1) { offset.y -= 1; }
+        if (offset.y < -1) { offset.y += 1; }
 
-        GetComponent<Renderer>().material.mainTextureOffset = temp;
+        GetComponent<Renderer>().material.mainTextureOffset = offset;
 	}
 
     public void FindNewStartPosition() {

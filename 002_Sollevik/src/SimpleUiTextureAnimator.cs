@@ -6,7 +6,7 @@ public class SimpleUiTextureAnimator : MonoBehaviour
 
     public float speedMultiplier = 1f;
     public Vector2 rotation;
-    private Vector2 temp;
+    private Vector2 offset;
     public Vector2 tiling;
 
     // Use this for initialization
@@ -19,18 +19,18 @@ public class SimpleUiTextureAnimator : MonoBehaviour
 	// Update is called once per frame
 	void Update () {
 
-        temp = GetComponent<Image>().material.mainTextureOffset;
-        Vector2 tempRot = rotation * Time.deltaTime * speedMultiplier;
-        tempRot.Scale(tiling);
-        temp += tempRot;
+        offset = GetComponent<Image>().material.mainTextureOffset;
+        Vector2 scrollStep = rotation * Time.deltaTime * speedMultiplier;
+        scrollStep.Scale(tiling);
+        offset += scrollStep;
 
         // Offset wraps within -1..1; with repeating textures a shift of one is invisible.
-        if (temp.x > 1) { temp.x -= 1; }
-        if (temp.x < -1) { temp.x += 1; }
-        if (temp.y > 1) { temp.y -= 1; }
-        if (temp.y < -1) { temp.y += 1; }
+        if (offset.x > 1) { offset.x -= 1; }
+        if (offset.x < -1) { offset.x += 1; }
+        if (offset.y > 1) { offset.y -= 1; }
+        if (offset.y < -1) { offset.y += 1; }
 
-        GetComponent<Image>().material.mainTextureOffset = temp;
+        GetComponent<Image>().material.mainTextureOffset = offset;
 	}
 
     public void FindNewStartPosition() {

@@ -24,10 +24,10 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
         DOTween.defaultEaseType = Ease.InOutSine;
 
         //"target" not "start" this way does the first oscillation properly.
-        float desination = StartY - (HeightVariance/2f);
+        float destination = StartY - (HeightVariance/2f);
 
         //This slightly dull tween bit just applies an automatic "position setter" to what's going on (the onComplete brings it full circle)
-        DOTween.To(() => currentHeight, x => currentHeight = x, desination, WaveTime / 2).OnComplete(OnOscillationPeak);
+        DOTween.To(() => currentHeight, x => currentHeight = x, destination, WaveTime / 2).OnComplete(OnOscillationPeak);
     }
 
     //Part 2 of the tween
@@ -52,9 +52,9 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
     // Update is called once per frame
     void Update () {
 
-        Vector3 temp = transform.localPosition;
+        Vector3 position = transform.localPosition;
         // Only the Y value follows the tween; X and Z keep their current values.
-        temp = new Vector3(temp.x, currentHeight, temp.z);
-        transform.localPosition = temp;
+        position = new Vector3(position.x, currentHeight, position.z);
+        transform.localPosition = position;
     }
 }

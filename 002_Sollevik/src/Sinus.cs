@@ -31,16 +31,16 @@ public class Sinus : MonoBehaviour {
 
     void OnAudioFilterRead(float[] data, int channels)
     {
-        double tempBaseFrequency = BaseFrequency;
-        double tempBaseFrequency2 = BaseFrequency;
+        double leftFrequency = BaseFrequency;
+        double rightFrequency = BaseFrequency;
 
         //Have user set the base frequency and still have the binaural beats act as differential with it.
         //this allows bypassing the binaural difference calc when it's not enabled.
         if(useBinaureals) { 
             // The two ears are split around the base, e.g. 440 base and 20 difference gives 430
             // and 450 Hz.
-            tempBaseFrequency = BaseFrequency - BinauralFrequency / 2;
-            tempBaseFrequency2 = BaseFrequency + BinauralFrequency / 2;
+            leftFrequency = BaseFrequency - BinauralFrequency / 2;
+            rightFrequency = BaseFrequency + BinauralFrequency / 2;
         }
 
         double tempGain = gain*Intensity;
@@ -48,8 +48,8 @@ public class Sinus : MonoBehaviour {
         if (tempGain > 1) tempGain = 1; //forced to be in bounds.
         double constantIntesity = tempGain;
 
-        incrementLeft = tempBaseFrequency * 2.0 * System.Math.PI / sampling_frequency;
-        incrementRight = tempBaseFrequency2 * 2.0 * System.Math.PI / sampling_frequency;
+        incrementLeft = leftFrequency * 2.0 * System.Math.PI / sampling_frequency;
+        incrementRight = rightFrequency * 2.0 * System.Math.PI / sampling_frequency;
 
         // The isochronic pulse uses the same rate as the binaural difference.
         incrementIso = BinauralFrequency * 2.0 * Mathf.PI / sampling_frequency; 
