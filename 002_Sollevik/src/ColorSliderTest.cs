@@ -36,7 +36,7 @@ public class ColorSliderTest : MonoBehaviour
     {
         // shift the hue of the start color
         hue1 += speed1 * Time.deltaTime;
-        hue1 = protectFrequencyBounds(hue1);
+        hue1 = WrapHue(hue1);
         tempColor1 = Color.HSVToRGB(hue1, color1HSV.y, color1HSV.z);
         // HSVToRGB returns an opaque colour, so the start alpha is put back.
         tempColor1.a = color1Start.a;
@@ -44,14 +44,14 @@ public class ColorSliderTest : MonoBehaviour
 
         // shift the hue of the end color
         hue2 += speed2 * Time.deltaTime;
-        hue2 = protectFrequencyBounds(hue2);
+        hue2 = WrapHue(hue2);
         tempColor2 = Color.HSVToRGB(hue2, color2HSV.y, color2HSV.z);
         tempColor2.a = color2Start.a;
         spiral.colorEnd = tempColor2;
     }
 
     // keep the hue within 0..1
-    private float protectFrequencyBounds(float f)
+    private float WrapHue(float f)
     {
         // The hue wraps around, so 1.3 becomes 0.3 and -0.2 becomes 0.8.
         if (f > 1f)

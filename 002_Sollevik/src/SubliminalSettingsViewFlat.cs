@@ -54,8 +54,6 @@ public class SubliminalSettingsViewFlat : DatabindingViewBehavior {
 		databindings.Add(Opacity);
 		databindings.Add(Interval);
 
-		// InvalidStayTimeMin is added twice, so it is initialised and updated twice.
-		databindings.Add(InvalidStayTimeMin);
 		databindings.Add(InvalidStayTimeMin);
 		databindings.Add(InvalidStayTimeMax);
 		databindings.Add(InvalidScaleMin);

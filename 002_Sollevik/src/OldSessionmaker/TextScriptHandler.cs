@@ -99,7 +99,6 @@ namespace OldSessionmaker
 			string[] lines = Regex.Split(txt, "\r\n|\r|\n"); //Parse lines of Text
 
 			// parse all lines
-			List<ScriptLineAlt> scriptLines = new List<ScriptLineAlt>();
 			// startTime and stayTime carry over between lines, and empty lines keep them. After
 			// the loop they describe the last non-empty line.
 			double startTime = 0;
@@ -124,17 +123,17 @@ namespace OldSessionmaker
 
 					// AllowDecimalPoint permits no sign or thousands separator, so "-1" or "1,000"
 					// fail. The invariant culture makes '.' the decimal separator on every locale.
-					bool success1 = double.TryParse(substrings[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out startTime);
-					bool success2 = double.TryParse(substrings[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out stayTime);
+					bool parsedStartTime = double.TryParse(substrings[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out startTime);
+					bool parsedStayTime = double.TryParse(substrings[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out stayTime);
 					// Trailing spaces stay part of the displayed text.
 					string textToDisplay = substrings[2].TrimStart(); //only cut the start!
 
-					if (!success1) //if parsing the StartTime failed
+					if (!parsedStartTime) //if parsing the StartTime failed
 					{
 						SetError("Error in Line " + (currentLineId + 1) + ", could not parse StartTime");
 						return;
 					}
-					if (!success2) //if parsing the StayTime failed
+					if (!parsedStayTime) //if parsing the StayTime failed
 					{
 						SetError("Error in Line " + (currentLineId + 1) + ", could not parse StayTime");
 						return;

@@ -360,8 +360,7 @@ namespace TorradorSessionMaker {
 
 
             // this is the duration of the file
-            float dur = record.Duration;
-            _currentSession.Audiolength = dur;
+            _currentSession.Audiolength = record.Duration;
         }
 
         public static void LoadIconFile(string filePath) {
@@ -393,12 +392,10 @@ namespace TorradorSessionMaker {
         }
 
         private static Sprite LoadSprite(byte[] iconData, string fileName) {
-            byte[] data = iconData;
-
             // Each picture gets its own texture, unlike the shared icon texture.
-            Texture2D kinematicTexture = new Texture2D(2, 2);
-            kinematicTexture.LoadImage(data);
-            Sprite sprite = Sprite.Create(kinematicTexture, new Rect(0f, 0f, kinematicTexture.width, kinematicTexture.height), Vector2.zero);
+            Texture2D texture = new Texture2D(2, 2);
+            texture.LoadImage(iconData);
+            Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
             // The sprite name is the file name without its directory.
             sprite.name = fileName;
             return sprite;
@@ -436,7 +433,7 @@ namespace TorradorSessionMaker {
         }
 
         public static bool isFinalizedSession() {
-            return !(_currentFinalizedSession == null);
+            return _currentFinalizedSession != null;
         }
     }
 }

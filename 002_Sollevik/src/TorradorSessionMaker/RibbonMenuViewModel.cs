@@ -11,7 +11,7 @@ namespace TorradorSessionMaker
             _saveSessionEnabled,
             _saveAsEnabled,
             _transferWirelessEnabled,
-        _finalizrSessionEnabled    ;
+        _finalizeSessionEnabled;
 
         private bool NewSessionEnabled
         {
@@ -78,12 +78,12 @@ namespace TorradorSessionMaker
             }
         }
 
-        private bool FinalizrSessionEnabled
+        private bool FinalizeSessionEnabled
         {
-            get => _finalizrSessionEnabled;
+            get => _finalizeSessionEnabled;
             set
             {
-                _finalizrSessionEnabled = value;
+                _finalizeSessionEnabled = value;
                 if (ribbonMenuView != null)
                 {
                     ribbonMenuView.SetFinalizeSessionEnabled(value);
@@ -102,7 +102,7 @@ namespace TorradorSessionMaker
             SaveAsEnabled = false;
 
             TransferWirelessEnabled = true;
-            FinalizrSessionEnabled = false;
+            FinalizeSessionEnabled = false;
 
             EventBus.Instance.Register(this);
         }
@@ -117,14 +117,14 @@ namespace TorradorSessionMaker
 
             TransferWirelessEnabled = true;
 
-            FinalizrSessionEnabled = true;
+            FinalizeSessionEnabled = true;
         }
 
         // A finalized session is only shown.
         public void OnEvent(CurrentSessionModel.FinalizedSessionLoadedEvent e)
         {
             SaveAsEnabled = false;
-            FinalizrSessionEnabled = false;
+            FinalizeSessionEnabled = false;
         }
 
         public void OnEvent(CurrentSessionModel.SessionUpdatedSaveStatusEvent e)

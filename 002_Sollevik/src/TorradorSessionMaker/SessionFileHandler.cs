@@ -66,7 +66,7 @@ namespace TorradorSessionMaker
         public static Session_1_1 LoadSessionFile(string filePath)
         {
             var shortName = Path.GetFileNameWithoutExtension(filePath);
-            var short2 = Path.GetFileName(filePath);
+            var fileName = Path.GetFileName(filePath);
             BinaryFormatter binaryDeserializer = new BinaryFormatter();
             binaryDeserializer.Binder = new SessionManager.SessionFileBinder();
             FileStream sessionStream = File.Open(filePath, FileMode.Open);
@@ -84,7 +84,7 @@ namespace TorradorSessionMaker
             {
                 try
                 {
-                    File.Copy(filePath, path + short2,true);
+                    File.Copy(filePath, path + fileName,true);
                     Directory.CreateDirectory(path + shortName);
                 }
                 catch (Exception e)
@@ -96,7 +96,7 @@ namespace TorradorSessionMaker
                 //old version, zipped session
                 int[] outputFileLen = new int[1];
                 lzip.decompress_File(filePath, path,outputFileLen, null,null,null); 
-                short2 = short2 + "core";
+                fileName = fileName + "core";
             }
 
 
@@ -140,16 +140,16 @@ namespace TorradorSessionMaker
             Session_1_1 loadedSessionData = null;
             try
             {
-                var fileSessionDescription = (Session) binaryDeserializer.Deserialize(sessionStream);
+                var sessionCore = (Session) binaryDeserializer.Deserialize(sessionStream);
 
-                if (fileSessionDescription.formatVersion == 1)
+                if (sessionCore.formatVersion == 1)
                 {
                     SessionAddendumV1 addendum = (SessionAddendumV1)binaryDeserializer.Deserialize(sessionStream);
-                    loadedSessionData = new Session_1_1(fileSessionDescription, addendum);
+                    loadedSessionData = new Session_1_1(sessionCore, addendum);
                 }
                 else
                 {
-                    loadedSessionData = new Session_1_1(fileSessionDescription,null);
+                    loadedSessionData = new Session_1_1(sessionCore,null);
                 }
 
 
@@ -302,7 +302,7 @@ namespace TorradorSessionMaker
             }
 
             //copy audio filet oa static folder
-            string outfile = tempPath + "current_session.temp/" + Path.GetFileName(filePath);
+            string outfile = tempPath + currentSessionPath + "/" + Path.GetFileName(filePath);
             File.Copy(filePath, outfile, true);
 
 
@@ -317,13 +317,13 @@ namespace TorradorSessionMaker
 
             List<string> filelist = new List<string>();
 
-            if (!Directory.Exists(tempPath + currentSessionPath) || !Directory.Exists(tempPath + "current_session.temp/sublimpics"))
+            if (!Directory.Exists(tempPath + currentSessionPath) || !Directory.Exists(tempPath + currentSessionPath + "/sublimpics"))
             {
                 return filelist.ToArray();
             }
 
 
-            filelist.AddRange(Directory.GetFiles(tempPath + "current_session.temp/sublimpics"));
+            filelist.AddRange(Directory.GetFiles(tempPath + currentSessionPath + "/sublimpics"));
 
             return filelist.ToArray();
         }
