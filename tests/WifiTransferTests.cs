@@ -32,7 +32,7 @@ public class WifiTransferTests : IDisposable
     }
 
     // the maker, in a process of its own, serving the session it loaded from that file; its Wi-Fi panel is
-    // shown, hidden (which stops the server) and shown again
+    // shown, hidden (which stops the server) and shown again, and this returns once it serves again
     void StartMaker(string session)
     {
         var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe") + " sessionmaker")
@@ -44,11 +44,15 @@ public class WifiTransferTests : IDisposable
             RedirectStandardError = true,
         };
         start.EnvironmentVariables["PERSISTENT_DATA_PATH"] = files + "/maker";
+        var serving = new ManualResetEventSlim();
         maker = Process.Start(start);
+        maker.OutputDataReceived += (sender, line) => { if (line.Data == "WifiTransfer") serving.Set(); };
         maker.BeginOutputReadLine();
         maker.BeginErrorReadLine();
-        maker.StandardInput.Write("wait 0.1\nclick Canvas/Ribbon/LoadButton\npick " + session + "\nwait 0.1\nclick Canvas/Ribbon/TransferButton\nwait 0.1\nclick Canvas/Ribbon/TransferButton\nclick Canvas/Ribbon/TransferButton\nwait 120\n");
+        maker.StandardInput.Write("wait 0.1\nclick Canvas/Ribbon/LoadButton\npick " + session + "\nwait 0.1\nclick Canvas/Ribbon/TransferButton\nwait 0.1\nclick Canvas/Ribbon/TransferButton\nclick Canvas/Ribbon/TransferButton\nwait 0.1\nshow Canvas/WifiTransfer\nwait 120\n");
         maker.StandardInput.Flush();
+        // a peer that connected to the first, short-lived server would lose that connection
+        serving.Wait(TimeSpan.FromSeconds(20));
     }
 
     void StopMaker()
